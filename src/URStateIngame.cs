@@ -6,6 +6,7 @@ using UnityEngine;
 /// </summary>
 public class URStateIngame : URStateBasic {
 	public GameObject car;
+	public static URGameMode gameMode;
 
 	private Quaternion defaultCameraRotation;
 	private Vector3 defaultCameraPosition;

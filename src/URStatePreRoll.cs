@@ -32,7 +32,7 @@ public class URStatePreRoll : URStateBasic {
 		car.transform.rotation = orientation;
 
 		URStateIngame uringameComponent = main.GetComponent<URStateIngame>();
-		uringameComponent.gameMode.Repeat();
+		URStateIngame.gameMode.Repeat();
 
 	}
 

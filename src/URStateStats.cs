@@ -26,7 +26,7 @@ public class URStateStats : URStateBasic {
 			Debug.Log("Ingame not found");
 		}
 		else{
-			gs = gameInstance.gameMode.stats;
+			gs = URStateIngame.gameMode.stats;
 		}
 
 		statsScroll = Vector2.zero;

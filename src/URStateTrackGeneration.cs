@@ -52,8 +52,7 @@ public class URStateTrackGeneration : URStateBasic {
 			return;
 		GUI.skin = GUISkins.instance().defaultSkin;
 
-		// Removing this state as soon as the track is ready starts the ingame state through
-		// finish.
+		// Removing this state as soon as the track is ready starts the intro through finish.
 		if(TrackGenerator.instance().isReady){
 			URStateManager.instance().removeTop();
 		}else{
@@ -72,7 +71,7 @@ public class URStateTrackGeneration : URStateBasic {
 		// Moves the camera to the driving offset from its original position, not from the
 		// generation view.
 		camera.transform.position = originalCameraPos +  new Vector3(0,15,-10);
-		URStateManager.instance().pushState(gameObject.AddComponent<URStateIngame>());
+		URStateManager.instance().pushState(gameObject.AddComponent<URStateIntro>());
 	}
 
 }

@@ -1,0 +1,9 @@
+// Stand-in for Unity's MotionBlur image-effect script (not Unity; a renderer part): nothing is drawn here, so it
+// only holds its enabled state and settings.
+using UnityEngine;
+
+public class MotionBlur : MonoBehaviour
+{
+    public float blurAmount = 0.8f;
+    public bool extraBlur = false;
+}
