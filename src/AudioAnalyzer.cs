@@ -266,12 +266,16 @@ public sealed class AudioAnalyzer {
 		Debug.Log("numOfFreqBands: "+numOfFreqBands);
 		
 		derived = new float[numOfFreqBands, lengthInBuffers];
+		// The file holds no spectrum: the visualisers colour from the band values it holds.
+		spectrum = new float[numOfFreqBands][];
 
 		for (int j = 0; j < numOfFreqBands; j++)
 		{
+			spectrum[j] = new float[lengthInBuffers];
 			for (int i = 0; i < lengthInBuffers; i++)
 			{
 				derived[j, i] = reader.ReadSingle();
+				spectrum[j][i] = derived[j, i];
 			}
 		}
 		

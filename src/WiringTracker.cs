@@ -37,11 +37,10 @@ public class WiringTracker : MonoBehaviour {
 		//send something to server
 		var bytes = BitConverter.GetBytes(1.0f);
 		socket.SendTo(bytes, remote_ep);
+		// isRunning is set before the thread starts, since its loop runs only while it holds.
+		isRunning = true;
 		fred = new Thread(ReceiveDataThread);
 		fred.Start();
-		// isRunning is set after the thread starts, so its loop may test it as false first and
-		// exit at once.
-		isRunning = true;
 	}
 
 	public void Stop() {

@@ -56,6 +56,7 @@ public sealed class GameProcess
             if (!quit) p.Kill();
             p.WaitForExit();
             lock (output) Output = output.ToString();
+            File.WriteAllText(Path.Combine(Home, "output.txt"), Output);
             if (!quit) throw new TimeoutException("the game did not quit:\n" + Tail());
         }
         return Output;
@@ -84,8 +85,9 @@ public sealed class GameProcess
     /// The last screen that showed the control.
     public List<string> ScreenWith(string control) { return Screens.LastOrDefault(s => s.Contains(control)); }
 
-    /// Writes a WAV song: noise with loud clicks at the given seconds, the right channel louder (1) or the left.
-    public static void WriteSong(string path, double seconds, double[] clicks, double rightGain = 1.0, int rate = 44100)
+    /// Writes a WAV song: noise with loud clicks at the given seconds (each of its gain, 1 unless given), the right
+    /// channel louder (rightGain above 1) or the left.
+    public static void WriteSong(string path, double seconds, double[] clicks, double rightGain = 1.0, int rate = 44100, double[] gains = null)
     {
         int frames = (int)(seconds * rate);
         Random random = new Random(1);
@@ -100,10 +102,10 @@ public sealed class GameProcess
             for (int i = 0; i < frames; i++)
             {
                 double v = (random.NextDouble() - 0.5) * 0.02;
-                foreach (double c in clicks)
+                for (int c = 0; c < clicks.Length; c++)
                 {
-                    int k = i - (int)(c * rate);
-                    if (k >= 0 && k < 300) v += 0.8 * (1 - k / 300.0) * ((k / 7) % 2 == 0 ? 1 : -1);
+                    int k = i - (int)(clicks[c] * rate);
+                    if (k >= 0 && k < 300) v += 0.8 * (gains == null ? 1 : gains[c]) * (1 - k / 300.0) * ((k / 7) % 2 == 0 ? 1 : -1);
                 }
                 w.Write((short)(v * 32767 * (rightGain >= 1 ? 1 / rightGain : 1)));
                 w.Write((short)(v * 32767 * (rightGain >= 1 ? 1 : rightGain)));

@@ -8,4 +8,7 @@ public class GlowEffect : MonoBehaviour
     public int blurIterations = 3;
     public float blurSpread = 0.7f;
     public Color glowTint = new Color(1, 1, 1, 0);
+
+    void OnEnable() { Debug.Log("GlowEffect: on"); }
+    void OnDisable() { Debug.Log("GlowEffect: off"); }
 }

@@ -6,4 +6,7 @@ public class MotionBlur : MonoBehaviour
 {
     public float blurAmount = 0.8f;
     public bool extraBlur = false;
+
+    void OnEnable() { Debug.Log("MotionBlur: on"); }
+    void OnDisable() { Debug.Log("MotionBlur: off"); }
 }

@@ -84,6 +84,7 @@ namespace UnityEngine
             if (!(playing && paused) || clip == null || position >= clip.samples) position = 0;
             playing = true;
             paused = false;
+            Debug.Log(name + ": sound at volume " + volume.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public void Pause() { Advance(); paused = true; }

@@ -169,7 +169,19 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
+        bool isEnabled = true;
+
+        /// Switching a behaviour sends it OnEnable or OnDisable.
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (value == isEnabled) return;
+                isEnabled = value;
+                if (this is MonoBehaviour && !gameObject.template) Engine.Send((MonoBehaviour)this, value ? "OnEnable" : "OnDisable");
+            }
+        }
     }
 
     public class MonoBehaviour : Behaviour

@@ -138,7 +138,13 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        public LightShadows shadows = LightShadows.None;
+        LightShadows lightShadows = LightShadows.None;
+
+        public LightShadows shadows
+        {
+            get { return lightShadows; }
+            set { lightShadows = value; Debug.Log(name + ": shadows " + value); }
+        }
         public Color color = Color.white;
         public float intensity = 1f;
     }
