@@ -58,4 +58,20 @@ public class MenuTests
         Assert.True(game.Screens.Any(s => s.Contains("Grid: a.mp3 | b.ogg | c.wav | d.flac") && s.Contains("Button: BACK") && !s.Contains("Button: PLAY!")));
         Assert.Equal(game.Music, game.Pref("path"));
     }
+
+    [Fact]
+    public void SavedSettingsOutOfRangeFallBackToDefaults()
+    {
+        GameProcess game = new GameProcess("num_lanes=20", "analyzer_sensitivity=3", "quad_width=0.5", "skybox_index=7", "car_index=3",
+                                           "difficulty_index=9", "resolution_index=99", "game_mode=Drift");
+        game.Run("click QUIT\n");
+        Assert.Contains("Grid: Catch All | >Points< | Hold Speed", game.Screens.First());
+        Assert.Equal("4", game.Pref("num_lanes"));
+        Assert.Equal("0.5", game.Pref("analyzer_sensitivity"));
+        Assert.Equal("0.5", game.Pref("quad_width"));
+        Assert.Equal("0", game.Pref("skybox_index"));
+        Assert.Equal("0", game.Pref("car_index"));
+        Assert.Equal("1", game.Pref("difficulty_index"));
+        Assert.Equal("2", game.Pref("resolution_index"));
+    }
 }

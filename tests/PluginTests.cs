@@ -8,6 +8,7 @@ using Xunit;
 
 /// Jobs 4 and 6: the native plugin's analysis and playback clock, through AudioAnalyzer and AudioPlayer in this
 /// process. One class, since both are singletons (xunit runs classes in parallel).
+[Collection("in-process")]
 public class PluginTests
 {
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "plugin-test-" + Guid.NewGuid().ToString("N"));
