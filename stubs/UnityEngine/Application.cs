@@ -8,7 +8,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor = 7, LinuxPlayer = 13 }
+    public enum RuntimePlatform { WindowsPlayer = 2, OSXWebPlayer, WindowsWebPlayer = 5, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -21,16 +21,16 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
     {
         static readonly Resolution[] modes =
         {
-            new Resolution { width = 640, height = 480, refreshRate = 60 },
-            new Resolution { width = 800, height = 600, refreshRate = 60 },
-            new Resolution { width = 1024, height = 768, refreshRate = 60 }
+            new Resolution { width = 640, height = 480 },
+            new Resolution { width = 800, height = 600 },
+            new Resolution { width = 1024, height = 768 }
         };
         static Resolution current = modes[2];
 
@@ -38,13 +38,11 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return current; } }
         public static int width { get { return current.width; } }
         public static int height { get { return current.height; } }
-        public static bool fullScreen;
         public static bool lockCursor;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            current = new Resolution { width = width, height = height, refreshRate = 60 };
-            fullScreen = fullscreen;
+            current = new Resolution { width = width, height = height };
             Debug.Log("Screen: " + width + "x" + height + (fullscreen ? " fullscreen" : ""));
         }
     }
@@ -62,7 +60,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         volatile bool ready;
         public int samples { get; private set; }
         public int frequency { get; private set; }
-        public int channels { get; private set; }
-        public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
         public bool isReadyToPlay { get { return ready; } }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -26,7 +24,7 @@ namespace UnityEngine
         [DllImport("libsndfile.so.1")] static extern IntPtr sf_open(string path, int mode, ref SF_INFO info);
         [DllImport("libsndfile.so.1")] static extern int sf_close(IntPtr file);
 
-        /// Reads the length, rate and channels of encoded song data (any format libsndfile decodes).
+        /// Reads the length and rate of encoded song data (any format libsndfile decodes).
         internal void SetData(byte[] data)
         {
             string tmp = Path.GetTempFileName();
@@ -40,7 +38,6 @@ namespace UnityEngine
                     sf_close(f);
                     samples = (int)info.frames;
                     frequency = info.samplerate;
-                    channels = info.channels;
                 }
                 else Debug.LogWarning("AudioClip: the data is no sound that can be decoded");
             }
@@ -55,7 +52,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
         bool playing, paused;
         double position;
         readonly Stopwatch clock = Stopwatch.StartNew();
@@ -70,7 +66,6 @@ namespace UnityEngine
         }
 
         public int timeSamples { get { Advance(); return (int)position; } set { Advance(); position = value; } }
-        public float time { get { return clip == null || clip.frequency == 0 ? 0f : timeSamples / (float)clip.frequency; } }
 
         public bool isPlaying
         {

@@ -7,13 +7,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum ScaleMode { StretchToFill, ScaleAndCrop }
+    public enum TextAnchor { MiddleCenter = 4 }
 
     public class GUIContent
     {
         public string text;
-        public GUIContent() : this(string.Empty) { }
         public GUIContent(string text) { this.text = text ?? string.Empty; }
     }
 
@@ -32,7 +31,6 @@ namespace UnityEngine
         public Font font;
 
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { name = other.name; fontSize = other.fontSize; alignment = other.alignment; font = other.font; }
 
         /// Size of the content in this style: a character is 0.6 of the font size wide, a line 1.2 high, plus padding.
         public Vector2 CalcSize(GUIContent content)

@@ -112,11 +112,10 @@ namespace UnityEngine
 
         public static bool GetButton(string buttonName) { return GetAxis(buttonName) != 0f; }
         public static bool anyKeyDown { get { return Commands.key != KeyCode.None; } }
-        public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && Commands.key == key; }
         public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && Commands.keyUp == key; }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, repaint = 7, Layout = 8, Used = 12 }
+    public enum EventType { KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, repaint = 7, Layout = 8, Used = 12 }
 
     public sealed class Event
     {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's meshes, renderers, materials, textures, lights, particles and colliders (not Unity). Nothing
 // is drawn: meshes and materials hold their data, textures their size and pixels, colliders their boxes.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -85,7 +84,6 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
         public void Apply() { }
     }
@@ -101,7 +99,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public bool castShadows = true;
         public bool receiveShadows = true;
         Material shared;
@@ -126,7 +123,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public sealed class TextMesh : Component
@@ -134,7 +130,7 @@ namespace UnityEngine
         public string text = string.Empty;
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public sealed class Light : Behaviour
     {
@@ -145,8 +141,6 @@ namespace UnityEngine
             get { return lightShadows; }
             set { lightShadows = value; Debug.Log(name + ": shadows " + value); }
         }
-        public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public static class RenderSettings
@@ -174,7 +168,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
     }
 
     public sealed class BoxCollider : Collider

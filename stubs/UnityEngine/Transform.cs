@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-        public int childCount { get { return children.Count; } }
 
         public Vector3 lossyScale
         {
@@ -65,7 +64,6 @@ namespace UnityEngine
         static float Divide(float a, float b) { return b == 0 ? 0 : a / b; }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -75,21 +73,12 @@ namespace UnityEngine
         }
 
         public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up); }
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         /// Rotates about an axis of the transform's own space.
         public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
-        public void Rotate(float x, float y, float z) { localRot = localRot * Quaternion.Euler(x, y, z); }
 
         /// Rotates about a world axis through the transform's own position.
         public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle, axis) * rotation; }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
 
         /// Moves along the transform's own axes.
         public void Translate(Vector3 translation) { position += rotation * translation; }

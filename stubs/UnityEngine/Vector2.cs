@@ -1,6 +1,4 @@
 // Stand-in for Unity's Vector2 (not Unity): a 2D float vector with the members the game uses.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Vector2
@@ -10,10 +8,5 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-        }
     }
 }
