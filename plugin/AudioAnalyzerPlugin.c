@@ -93,22 +93,27 @@ static void pick_peaks(float *v, int n, float threshold)
 	}
 }
 
+/* Divides a series by its maximum. */
+static void normalize(float *row, int n)
+{
+	float max = 0.0f;
+	int i;
+
+	for (i = 0; i < n; i++)
+		max = (row[i] > max) ? row[i] : max;
+	for (i = 0; i < n; i++)
+		row[i] = row[i] / max;
+}
+
 /* Beats from the derived bands (band-major, overwritten), by AudioAnalyzer.FindBeats' rule. */
 static void find_beats(float *derived, float threshold)
 {
 	int n = length_in_buffers;
 	int b, i;
-	float max;
 
 	for (b = 0; b < NUM_BANDS; b++) {
-		float *row = derived + (size_t)b * n;
-
-		max = 0.0f;
-		for (i = 0; i < n; i++)
-			max = (row[i] > max) ? row[i] : max;
-		for (i = 0; i < n; i++)
-			row[i] = row[i] / max;
-		pick_peaks(row, n, threshold);
+		normalize(derived + (size_t)b * n, n);
+		pick_peaks(derived + (size_t)b * n, n, threshold);
 	}
 
 	for (i = 0; i < n; i++) {
@@ -116,11 +121,7 @@ static void find_beats(float *derived, float threshold)
 		for (b = 0; b < NUM_BANDS; b++)
 			beats[i] = (derived[(size_t)b * n + i] > beats[i]) ? derived[(size_t)b * n + i] : beats[i];
 	}
-	max = 0.0f;
-	for (i = 0; i < n; i++)
-		max = (beats[i] > max) ? beats[i] : max;
-	for (i = 0; i < n; i++)
-		beats[i] = beats[i] / max;
+	normalize(beats, n);
 	pick_peaks(beats, n, threshold);
 }
 
@@ -128,7 +129,6 @@ static void find_beats(float *derived, float threshold)
 static void calc_beat_traffic(void)
 {
 	int s, i;
-	float max = 0.0f;
 
 	for (s = 0; s < num_segments; s++) {
 		beat_traffic[s] = 0.0f;
@@ -137,10 +137,7 @@ static void calc_beat_traffic(void)
 				beat_traffic[s]++;
 	}
 	beat_traffic[num_segments - 1] = 0.0f;
-	for (s = 0; s < num_segments; s++)
-		max = (beat_traffic[s] > max) ? beat_traffic[s] : max;
-	for (s = 0; s < num_segments; s++)
-		beat_traffic[s] /= max;
+	normalize(beat_traffic, num_segments);
 }
 
 /* Writes "<fileName>.anal" in the layout AudioAnalyzer.ProcessAnalysisFile reads. */
