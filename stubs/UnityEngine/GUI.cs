@@ -24,11 +24,9 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        public string name = string.Empty;
         public int fontSize;
         public TextAnchor alignment;
         public GUIStyleState normal = new GUIStyleState();
-        public Font font;
 
         public GUIStyle() { }
 
@@ -64,7 +62,7 @@ namespace UnityEngine
 
         internal GUIStyle Style(string styleName, int fontSize)
         {
-            GUIStyle s = new GUIStyle { name = styleName, fontSize = fontSize, font = font };
+            GUIStyle s = new GUIStyle { fontSize = fontSize };
             styles[styleName] = s;
             return s;
         }
