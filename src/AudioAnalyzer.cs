@@ -96,6 +96,8 @@ public sealed class AudioAnalyzer {
 		Debug.Log("Start analyzing... : " + fileName);
 		_fileName = fileName;
 		_threshold = threshold;
+		// The previous song's results stay unready until this song's arrays are filled.
+		isReady = false;
 		isRunning = true;
 		
 		// Each Analyze starts a fresh index list, so indices from a previous song never carry
@@ -218,9 +220,11 @@ public sealed class AudioAnalyzer {
 		if (AudioPlayer.Instance.IsWebMode)
 		{
 			Debug.Log("opening " + filename);
-			WWWLoader.Instance.Load(filename);
+			// Outside the web player (forceWebMode) the local file needs the file scheme.
+			WWWLoader.Instance.Load(((!Application.isWebPlayer) ? "file://" : "") + filename);
 			// In web mode the file is parsed later in the handler, so isReady stays false until
-			// the download finishes.
+			// the download finishes. The handler is subscribed once, however often Analyze runs.
+			WWWLoader.Instance.OnFinishedLoading -= HandleWWWLoaderInstanceOnFinishedLoading;
 			WWWLoader.Instance.OnFinishedLoading += HandleWWWLoaderInstanceOnFinishedLoading;
 		} else
 		{

@@ -116,7 +116,7 @@ public class AudioPlayer : MonoBehaviour {
     public bool Load(string fileName)
     {
 		if (Instance.IsWebMode) {
-			fileName = ((!IsWebMode) ? "file://" : "") + fileName;
+			fileName = ((!Application.isWebPlayer) ? "file://" : "") + fileName;
 			Debug.Log("AudioPlayer: Load: " + fileName);
 			www = new WWW(fileName);
 			audio.clip = www.audioClip;
@@ -233,12 +233,18 @@ public class AudioPlayer : MonoBehaviour {
 
 	public void SetSpeed(float speed)
 	{
-		setSpeed (speed);
+		if (Instance.IsWebMode) {
+			audio.pitch = speed;
+		} else {
+			setSpeed (speed);
+		}
 	}
    
 	IEnumerator PlayRoutine()
 	{
-		yield return audio.clip.isReadyToPlay;
+		while (!audio.clip.isReadyToPlay) {
+			yield return null;
+		}
 		audio.Play ();
 	}
 }

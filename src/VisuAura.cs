@@ -22,18 +22,23 @@ using UnityEngine;
 								max = spectrum[j][i];
 							}
 						}
+						// Each band is scaled to 0..1 by its own peak; a band whose peak is 0 is
+						// left as it is.
+						if(max == 0) {
+							continue;
+						}
 						for(int i = 0; i < spectrum[j].Length; i++) {
-							// Each band is scaled to 0..1 by its own peak; a band whose peak is 0
-							// divides by zero.
 							spectrum[j][i] /= max;
 						}
 					}
 				}
 
 				int pos = AudioPlayer.Instance.GetBufferPosition();
-
-				// Bands 0, 1 and 2 become red, green and blue; pos must stay below each band's
-				// length.
+				// Past the end of the analysed data the colour stays as it is.
+				if(pos >= spectrum[0].Length) {
+					return;
+				}
+				// Bands 0, 1 and 2 become red, green and blue.
 				Color c = new Color(spectrum[0][pos], spectrum[1][pos], spectrum[2][pos]);
 
 				Color[] cs = tex.GetPixels();

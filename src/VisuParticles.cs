@@ -20,6 +20,10 @@ using UnityEngine;
 				}
 
 				int pos = AudioPlayer.Instance.GetBufferPosition();
+				// Past the end of the analysed data the colours stay as they are.
+				if(pos >= spectrum[0].Length) {
+					return;
+				}
 				// Needs at least five bands; key 4 is left as a default colour and written back
 				// that way.
 				Color[] colors = new Color[5];

@@ -36,6 +36,10 @@ using UnityEngine;
 							max = spectrum[j][i];
 						}
 					}
+					// An all-zero band is left as it is rather than divided by zero.
+					if(max == 0) {
+						continue;
+					}
 					for(int i = 0; i < spectrum[j].Length; i++) {
 						spectrum[j][i] /= max;
 					}
@@ -47,6 +51,10 @@ using UnityEngine;
 			}
 			if(AudioPlayer.Instance.IsReady && AudioPlayer.Instance.IsPlaying()) {
 				int pos = AudioPlayer.Instance.GetBufferPosition();
+				// Past the end of the analysed data nothing is drawn and the last texture stays.
+				if(pos >= spectrum[0].Length) {
+					return;
+				}
 				int[] intensities = new int[colors.Length];
 				// intensities is sized by colors, so spectrum must have no more bands than there
 				// are colours.

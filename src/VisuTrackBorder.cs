@@ -63,7 +63,10 @@ using UnityEngine;
 						max = spectrum[j][i];
 					}
 				}
-				// Divides each band by its peak in place; an all-zero band becomes NaN.
+				// Divides each band by its peak in place; an all-zero band is left as it is.
+				if(max == 0) {
+					continue;
+				}
 				for(int i = 0; i < spectrum[j].Length; i++) {
 					spectrum[j][i] /= max;
 				}

@@ -42,12 +42,12 @@ public class WWWLoader : MonoBehaviour {
 	}
 
 	private IEnumerator LoadRoutine(string url) {
-		download = new WWW(url);
-		yield return download;
+		WWW www = download = new WWW(url);
+		yield return www;
 
-		// Fires after the request finishes, including on error; handlers should check the WWW
-		// error state.
-		FireFinishedLoading(download);
+		// Fires after the request finishes, including on error, with this call's own request;
+		// handlers should check the WWW error state.
+		FireFinishedLoading(www);
 	}
 
 }

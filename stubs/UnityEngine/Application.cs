@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static string srcValue = string.Empty;
+        public static bool isWebPlayer { get { return platform == RuntimePlatform.OSXWebPlayer || platform == RuntimePlatform.WindowsWebPlayer; } }
 
         /// Ends the loop after this frame; every behaviour then gets OnApplicationQuit.
         public static void Quit() { Engine.quitRequested = true; }
