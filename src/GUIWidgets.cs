@@ -104,9 +104,9 @@ public class GUIWidgets
             selected = 0;
         }
 
-        // Example: 7 items at 3 per line gives 7/3 + 7%3 = 2 + 1 = 3 lines. Up to itemsPerLine
-        // items take one line. itemsPerLine_ must be nonzero when args is longer than it.
-        int lines = args.Length > itemsPerLine_ ? (args.Length / itemsPerLine_) + (args.Length % itemsPerLine_) : 1;
+        // The count is rounded up: 7 items at 3 per line give 3 lines, 8 items also 3. Up to
+        // itemsPerLine items take one line. itemsPerLine_ must be nonzero when args is longer than it.
+        int lines = args.Length > itemsPerLine_ ? (args.Length + itemsPerLine_ - 1) / itemsPerLine_ : 1;
         // 60 px of header for the title and the current choice, plus 35 px per grid line.
         int height = 60 + 35 * lines;
         GUI.skin = GUISkins.instance().defaultMediumSkin;
@@ -120,12 +120,12 @@ public class GUIWidgets
     /// </summary>
     public static int selectionGrid(Rect pos, string label_, string[] args, int selected, int itemsPerLine_ )
     {
-        if (selected > args.Length)
+        if (selected >= args.Length)
         {
             selected = 0;
         }
 
-        int lines = args.Length > itemsPerLine_ ? (args.Length / itemsPerLine_) + (args.Length % itemsPerLine_) : 1;
+        int lines = args.Length > itemsPerLine_ ? (args.Length + itemsPerLine_ - 1) / itemsPerLine_ : 1;
         GUI.skin = GUISkins.instance().defaultMediumSkin;
         GUI.Box(pos, label_);
         pos.height -= 35;
@@ -138,12 +138,12 @@ public class GUIWidgets
     /// </summary>
     public static int selectionGrid(Rect pos, string label_, string[] args, int selected, int itemsPerLine_, GUIStyle style)
     {
-        if (selected > args.Length)
+        if (selected >= args.Length)
         {
             selected = 0;
         }
 
-        int lines = args.Length > itemsPerLine_ ? (args.Length / itemsPerLine_) + (args.Length % itemsPerLine_) : 1;
+        int lines = args.Length > itemsPerLine_ ? (args.Length + itemsPerLine_ - 1) / itemsPerLine_ : 1;
         GUI.skin = GUISkins.instance().defaultMediumSkin;
         GUI.Box(pos, label_, style);
         pos.height -= 20;
@@ -152,13 +152,13 @@ public class GUIWidgets
     }
 
     /// <summary>
-    /// Centred on (x, y) with a 512 by 128 frame. The inner bar is inset by 5 px and scales with
-    /// progress (0 to 1), and the label shows whole percent, so 0.456 displays 45.
+    /// Centred on (x, y) with a 512 by 128 frame. The inner bar is inset by 5 px on each side and
+    /// scales with progress (0 to 1), and the label shows whole percent, so 0.456 displays 45.
     /// </summary>
     public static void ProgressBar(int x, int y, float progress_)
     {
         GUI.DrawTexture(new Rect (x-256,y-64,512,128), progressBackground );
-        GUI.DrawTexture(new Rect (x-256+5,y-64+5,512*progress_,123), progressForeground );
+        GUI.DrawTexture(new Rect (x-256+5,y-64+5,502*progress_,118), progressForeground );
         GUI.skin = GUISkins.instance().defaultMediumSkin;
         GUI.Label(new Rect(x+220,y-64+20, 30, 30), "" + (int)(progress_ * 100));
     }

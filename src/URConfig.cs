@@ -401,7 +401,7 @@ sealed class URConfig
     /// </summary>
     public string GetFullSongPath()
     {
-        if (file != string.Empty)
+        if (!string.IsNullOrEmpty(file))
         {
             if (!AudioPlayer.Instance.IsWebMode)
             {
@@ -531,9 +531,8 @@ sealed class URConfig
             mouse_sensitivity = checkBoundsFloat(mouse_sensitivity, min_mouse_sensitivity, max_mouse_sensitivity, default_mouse_sensitivity); }
 
         if (!PlayerPrefs.HasKey("game_mode")) {
-            // A missing or unknown mode name loads as points, even though default_game_mode is
-            // catch_all.
-            game_mode = GameMode.points; }
+            // A missing or unknown mode name loads as default_game_mode.
+            game_mode = default_game_mode; }
         else {
             switch (PlayerPrefs.GetString("game_mode")) {
                 case "Catch All":
@@ -546,7 +545,7 @@ sealed class URConfig
                     game_mode = GameMode.hold_speed;
                 break;
                 default:
-                    game_mode = GameMode.points;
+                    game_mode = default_game_mode;
                 break;
             } 
         }

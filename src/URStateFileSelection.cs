@@ -79,6 +79,8 @@ public class URStateFileSelection : URStateBasic {
 		this._files = new List<FileInfo>();
 		try {
 			di = new DirectoryInfo(URConfig.instance().path);
+			// Listing it here lets a folder that may not be read fall back below.
+			if(di.Exists) di.GetDirectories();
 		}
 		catch(Exception) { // For example: "no permission"
 			URConfig.instance().path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyMusic);
@@ -138,19 +140,18 @@ public class URStateFileSelection : URStateBasic {
 	/// match is scrolled to.
 	/// </summary>
 	void FindFolderBeginningWith(string str_) {
-		for(int i=0; i<_dirNames.Length; i++) {
+		for(int i=0; i<numDirs; i++) {
 			string str = _dirNames[i];
 			if(str.Length >= str_.Length && str.Substring(0, str_.Length).ToLower() == str_) {
 				// This is the only safe place to do this one without causing problems
-				GUI.skin = GUISkins.instance().defaultMediumSkin;
+				GUI.skin = GUISkins.instance().defaultSmallSkin;
 				
-				// The scroll offset must match the row height of the folder grid, which is the
-				// small skin's button height times 1.2. This estimate measures the medium skin
-				// with a 1.1 factor, so on a long list it can land a few rows away from the match.
-				float dirHeight = GUI.skin.button.CalcSize(new GUIContent("Wy?g")).y;
-				// For example, a match at index 10 with a 20 px row scrolls to 10 * 20 * 1.1 = 220
+				// The scroll offset matches the row height of the folder grid, which is the
+				// small skin's button height (in whole pixels, as OnGUI takes it) times 1.2.
+				float dirHeight = (int)GUI.skin.button.CalcSize(new GUIContent("Wy?g")).y;
+				// For example, a match at index 10 with a 20 px row scrolls to 10 * 20 * 1.2 = 240
 				// px.
-				this.dirScroll.y = ((float)i)*dirHeight*1.1f;
+				this.dirScroll.y = ((float)i)*dirHeight*1.2f;
 				break;
 			}
 		}
@@ -168,9 +169,9 @@ public class URStateFileSelection : URStateBasic {
 		// Sleeps the main thread for 10 ms on every OnGUI event, not just once per frame.
 		Thread.Sleep(10);
 
-		// The 3 second reset timer runs only while there is something in the buffer, so the typed
-		// prefix expires 3 s after the last key press.
-		if(keyBuffer != string.Empty) {
+		// The 3 second reset timer runs only while there is something in the buffer, and once a
+		// frame (on its repaint event), so the typed prefix expires 3 s after the last key press.
+		if(keyBuffer != string.Empty && Event.current.type == EventType.Repaint) {
 			keyboardTimer += Time.deltaTime;
 		}
 		if(keyboardTimer >= keyboardTimeout) {

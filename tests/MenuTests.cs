@@ -9,10 +9,10 @@ public class MenuTests
     public void MainMenuKeepsGameModeAndSettingsAcrossStarts()
     {
         GameProcess game = new GameProcess();
-        game.Run("click Catch All\nclick Hold Speed\nclick QUIT\n");
-        Assert.Contains("Grid: Catch All | >Points< | Hold Speed", game.Screens.First());
+        game.Run("click Points\nclick Hold Speed\nclick QUIT\n");
+        Assert.Contains("Grid: >Catch All< | Points | Hold Speed", game.Screens.First());
         Assert.True(game.Shown("Label: v. 1.0.1"));
-        Assert.True(game.Shown("Grid: >Catch All< | Points | Hold Speed"));
+        Assert.True(game.Shown("Grid: Catch All | >Points< | Hold Speed"));
         Assert.Equal("Hold Speed", game.Pref("game_mode"));
 
         game.Run("click QUIT\n");
@@ -65,7 +65,7 @@ public class MenuTests
         GameProcess game = new GameProcess("num_lanes=20", "analyzer_sensitivity=3", "quad_width=0.5", "skybox_index=7", "car_index=3",
                                            "difficulty_index=9", "resolution_index=99", "game_mode=Drift");
         game.Run("click QUIT\n");
-        Assert.Contains("Grid: Catch All | >Points< | Hold Speed", game.Screens.First());
+        Assert.Contains("Grid: >Catch All< | Points | Hold Speed", game.Screens.First());
         Assert.Equal("4", game.Pref("num_lanes"));
         Assert.Equal("0.5", game.Pref("analyzer_sensitivity"));
         Assert.Equal("0.5", game.Pref("quad_width"));
