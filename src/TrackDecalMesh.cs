@@ -93,9 +93,9 @@ public class TrackDecalMesh
 		normals = new Vector3[numHVerts * numVVerts];
 
 		// Centres the strip lengthwise on the segment; with 20 vertical quads and 4 horizontal
-		// quads it starts at line 10 - 2 = 8. The segment needs at least numVQuads + startLine
-		// lines, or the read runs past _verts.
-		int startLine = topSegment._numVQuads / 2 - ( numHQuads / 2 );
+		// quads (an 8-quad strip) it starts at line 10 - 4 = 6. The segment needs at least
+		// numVQuads + startLine lines, or the read runs past _verts.
+		int startLine = topSegment._numVQuads / 2 - ( numVQuads / 2 );
 		int startIndex = startLine * numHVerts;
 		for(int i = 0; i < numHVerts * numVVerts; i++)
 		{

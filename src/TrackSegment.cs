@@ -168,7 +168,6 @@ public class TrackSegment
 		if (_previous == null) {
 			float fx = -(float)_numHQuads / 2f * _quadWidth;
 			
-			bend_ += bend_step_;
 			conc_ = prev_concave_;
 			// Over the row, thta_ goes from 0 to PI. Sin lifts the middle by conc_ along the
 			// normal and leaves both edges flat.
@@ -367,17 +366,18 @@ public class TrackSegment
 	
 	/// <summary>
 	/// Plane normal from the centre vertex, the next one across, and the centre vertex one row
-	/// further along.
+	/// further along (for the last row, the centre one row back, mirrored ahead).
 	/// </summary>
 	public Vector3 getNormalAt (int line_)
 	{
 		Vector3 v0_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2)];
 		Vector3 v2_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2) + 1];
 		Vector3 v1_;
-		if( line_ <  _numVQuads +1) {
+		if( line_ <  _numVQuads) {
 			v1_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2) + _numHQuads + 1];
 		} else {
-			v1_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2) - _numHQuads + 1];
+			// The last row has no row after it: the centre vertex one row back, mirrored ahead.
+			v1_ = v0_ + v0_ - _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2) - _numHQuads - 1];
 		}
 	
 		return new Plane (v0_, v1_, v2_).normal;

@@ -64,10 +64,9 @@ public class URCatchAll : URGameMode {
             float sensitivity = URConfig.instance().analyzer_sensitivity;
             float lowLimit = 1f - sensitivity;
             float redLimit = lowLimit + 0.65f * sensitivity;
-            // Beats below lowLimit match neither branch, so obstacle stays null and the parent
-            // assignment below throws. Example: at sensitivity 0.4, green covers 0.6 to 0.86 and
-            // blue covers 0.86 and above.
-            if (analyzer.GetBeatAt(bufferPos) >= lowLimit && analyzer.GetBeatAt(bufferPos) < redLimit)
+            // Beats below lowLimit are green too, so every beat gets a block. Example: at
+            // sensitivity 0.4, green covers up to 0.86 and blue covers 0.86 and above.
+            if (analyzer.GetBeatAt(bufferPos) < redLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleGreen", lane);
                 stats.greenBlocks++;

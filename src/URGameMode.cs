@@ -168,13 +168,12 @@ public class URGameMode
 
         // Calculate borders
         int k = 0;
-        // The step sums.Length / num_lanes is zero when there are fewer beats than lanes, and the
-        // modulo in the loop then throws.
+        // The step sums.Length / num_lanes is at least 1, also with fewer beats than lanes.
         borders = new float[URConfig.instance().num_lanes - 1];
         for (int i = 0; (i < sums.Length) && (k < borders.Length); i++)
         {
             // The i > 0 check keeps the smallest sum from becoming a border.
-            if (i > 0 && i % (sums.Length / URConfig.instance().num_lanes) == 0)
+            if (i > 0 && i % Mathf.Max(1, sums.Length / URConfig.instance().num_lanes) == 0)
             {
                 borders[k++] = sums[i];
             }
@@ -199,10 +198,10 @@ public class URGameMode
             // Blocks can't spawn y change of more than one lane
             if (URConfig.instance().easy_blocks)
             {
-                // lastLane is never assigned in this class, so it stays -1 unless a subclass sets
-                // it.
+                // lastLane is the lane of the block placed before this one.
                 if (lastLane == -1 || lastLane == lane)
                 {
+                    lastLane = lane;
                     return lane;
                 }
                 if (lane > lastLane)
@@ -216,6 +215,7 @@ public class URGameMode
             }
             // The result of Clamp is discarded, so lane is returned as computed.
             Mathf.Clamp(lane, 0, URConfig.instance().num_lanes);
+            lastLane = lane;
             return lane;
         }
 }

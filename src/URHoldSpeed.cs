@@ -133,14 +133,14 @@ public class URHoldSpeed : URGameMode {
 
         float sensitivity = URConfig.instance().analyzer_sensitivity;
         float lowLimit = 1f - sensitivity;
-        // Same colour split as CatchAll: green runs from lowLimit to 65% of the sensitivity range
-        // and blue covers the rest. Beats below lowLimit throw on the parent assignment.
+        // Same colour split as CatchAll: green runs up to 65% of the sensitivity range above
+        // lowLimit, beats below lowLimit included, and blue covers the rest.
         float redLimit = lowLimit + 0.65f * sensitivity;
         foreach (int bufferPos in beatIndices)
         {
             int lane = FindLane(bufferPos);
             GameObject obstacle = null;
-            if (analyzer.GetBeatAt(bufferPos) >= lowLimit && analyzer.GetBeatAt(bufferPos) < redLimit)
+            if (analyzer.GetBeatAt(bufferPos) < redLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleGreen", lane);
                 stats.greenBlocks++;

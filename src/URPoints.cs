@@ -32,9 +32,8 @@ public class URPoints : URGameMode {
             case 2:
                 stats.redHits++;
                 stats.points -= 25;
-                // The shown amount is multiplied by the streak, but the actual deduction is always
-                // 25. Both happen before the multiplier resets.
-                Dynamic3DText.Create("- " + 25 * pointsFactor, 3, Dynamic3DText.RED);
+                // The deduction is always 25, whatever the streak, and the text shows it.
+                Dynamic3DText.Create("- 25", 3, Dynamic3DText.RED);
                 hitsInARow = 0;
                 pointsFactor = 1;
                 break;
@@ -60,8 +59,8 @@ public class URPoints : URGameMode {
 
         CalculateSumsAndBorders();
 
-        // Example: at sensitivity 0.5 and a lowLimit of 0.5, red runs from 0.5 to 0.55, green from
-        // 0.55 to 0.825, and blue covers the rest.
+        // Example: at sensitivity 0.5 and a lowLimit of 0.5, red runs up to 0.55 (beats below
+        // lowLimit included), green from 0.55 to 0.825, and blue covers the rest.
         float sensitivity = URConfig.instance().analyzer_sensitivity;
         float lowLimit = 1f - sensitivity;
         float redLimit = lowLimit + 0.1f * sensitivity;
@@ -70,7 +69,7 @@ public class URPoints : URGameMode {
         {
             int lane = FindLane(bufferPos);
             GameObject obstacle = null;
-            if (analyzer.GetBeatAt(bufferPos) >= lowLimit && analyzer.GetBeatAt(bufferPos) < redLimit)
+            if (analyzer.GetBeatAt(bufferPos) < redLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleRed", lane);
                 stats.redBlocks++;

@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Flat scoring with no multiplier. This notifyHit never removes from obstacles, so update later
-/// counts the same obstacle as missed.
+/// Flat scoring with no multiplier, so hits do not count towards the streak. A hit block leaves
+/// obstacles, so update does not count it as missed too.
 /// </summary>
 public class URRace : URGameMode {
 	// Use this for initialization
@@ -26,5 +26,6 @@ public class URRace : URGameMode {
             default:
                 break;
         }
+        obstacles.RemoveAt(0);
     }
 }

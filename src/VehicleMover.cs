@@ -99,7 +99,8 @@ public class VehicleMover : MonoBehaviour {
             transform.position 
                 =  TrackGenerator.instance().getPosAt(pos, xPos) + height * normal; 
         } else {
-            transform.position = transform.position + new Vector3(TrackGenerator.instance().getPosAt(pos, xPos).x, 0.0f, 0.0f);
+            // In the pre-roll the car is placed across the track at its x; the state moves it on.
+            transform.position = new Vector3(TrackGenerator.instance().getPosAt(pos, xPos).x, transform.position.y, transform.position.z);
         }
         // rotate to face forward direction
         Quaternion rot = Quaternion.LookRotation(TrackGenerator.instance().getForwardAt(pos, xPos), normal);
