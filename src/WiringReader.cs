@@ -35,6 +35,9 @@ public class WiringReader {
 
 	public void Run() { 
 		t = new Thread(RunThread);
+		// Nothing calls OnApplicationQuit on this plain class, so the reading thread must not keep
+		// the process alive once the application quits.
+		t.IsBackground = true;
 		t.Start();
 	}
 				
@@ -99,9 +102,9 @@ public class WiringReader {
 					try {
 						char c = (char) port.ReadByte();
 						while (true) {
-							// Environment.NewLine on Windows is two characters, so a single char
-							// never equals it there.
-							if ((c == ',' || c.ToString() == Environment.NewLine) == false) {
+							// Either character of a line break ends a field, whatever the platform's
+							// Environment.NewLine is.
+							if ((c == ',' || c == '\n' || c == '\r') == false) {
 								str += c;
 							}
 							else {//found the seperator, or a new line.
@@ -117,6 +120,12 @@ public class WiringReader {
 							c = (char) port.ReadByte();
 
 						}
+					}catch (FormatException e) {
+						// A field that is no number is skipped: its slot keeps its value, and the
+						// buffer starts anew so the fields after it are read again.
+						Debug.Log(e);
+						str = string.Empty;
+						j = (j+1) % numSensors;
 					}catch (Exception) {
 						
 					}

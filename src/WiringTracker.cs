@@ -48,8 +48,9 @@ public class WiringTracker : MonoBehaviour {
 			if(fred.IsAlive) {
 				fred.Abort();
 			}
-			socket.Close();
 		}
+		// The socket made in Awake is closed even when Run never started the thread.
+		socket.Close();
 	}
 
 	void OnApplicationQuit() {
@@ -82,11 +83,12 @@ public class WiringTracker : MonoBehaviour {
 		}
 		finally {
 			isRunning = false;
-			// This runs on fred itself, so Abort here aborts the current thread.
+			// The socket is closed first: this runs on fred itself, so Abort here aborts the
+			// current thread and nothing after it runs.
+			socket.Close();
 			if(fred.IsAlive) {
 				fred.Abort();
 			}
-			socket.Close();
 		}
 	}
 }
