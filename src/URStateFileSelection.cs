@@ -79,8 +79,6 @@ public class URStateFileSelection : URStateBasic {
 		this._files = new List<FileInfo>();
 		try {
 			di = new DirectoryInfo(URConfig.instance().path);
-			// Listing it here lets a folder that may not be read fall back below.
-			if(di.Exists) di.GetDirectories();
 		}
 		catch(Exception) { // For example: "no permission"
 			URConfig.instance().path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyMusic);
