@@ -13,12 +13,12 @@ public class Dynamic3DText : MonoBehaviour
     {
         // Spawns a text prefab. Timed3DTextFadeOut then attaches it to the camera and removes it
         // shortly afterwards.
-        GameObject newTransform = (GameObject)Instantiate(Resources.Load("prefabs/PointsFlash"));
-        newTransform.transform.localScale = new Vector3(scale_, scale_, scale_);
-        TextMesh textMeshComponent = newTransform.GetComponent<TextMesh>();
+        GameObject textObject = (GameObject)Instantiate(Resources.Load("prefabs/PointsFlash"));
+        textObject.transform.localScale = new Vector3(scale_, scale_, scale_);
+        TextMesh textMeshComponent = textObject.GetComponent<TextMesh>();
         textMeshComponent.text = text_;
-        newTransform.renderer.material.color = c_;
-		newTransform.AddComponent<Timed3DTextFadeOut> ();
+        textObject.renderer.material.color = c_;
+		textObject.AddComponent<Timed3DTextFadeOut> ();
 
     }
 }

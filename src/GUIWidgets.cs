@@ -199,11 +199,11 @@ public class GUIWidgets
     public static void MultiProgressBar(Rect pos, int steps)
     {
         GUI.DrawTexture(pos, multiProgressBack, ScaleMode.StretchToFill);
-        float textureOne = 0.2213f;
-        float onePoint = 0.1119f;
-        textureOne += steps * onePoint;
+        float fill = 0.2213f;
+        float stepFill = 0.1119f;
+        fill += steps * stepFill;
         Rect scr = pos;
-        scr.width = textureOne * pos.width;
+        scr.width = fill * pos.width;
         GUI.BeginGroup(scr);
         GUI.DrawTexture(new Rect(0, 0, pos.width, pos.height), multiProgressFront);
         GUI.EndGroup();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Timed3DTextFadeOut : MonoBehaviour 
 {
-	float deltaTime;
+	float elapsedTime;
 	public float timeOut = 0.7f;
 	public Vector3 pos = new Vector3(0.0f, 7f, 20f);
 	public float speed = 20f;
@@ -12,7 +12,7 @@ public class Timed3DTextFadeOut : MonoBehaviour
 	/// </summary>
 	void Start () 
 	{
-		deltaTime = 0;
+		elapsedTime = 0;
 		GameObject mainCamera = GameObject.Find("Main Camera");
 		transform.parent = mainCamera.transform;
 		transform.localRotation = Quaternion.identity;
@@ -22,12 +22,12 @@ public class Timed3DTextFadeOut : MonoBehaviour
 	void Update () 
 	{
 		transform.localRotation = Quaternion.identity;
-		deltaTime += Time.deltaTime;
+		elapsedTime += Time.deltaTime;
 		// pos is in camera-local space. Each second it moves speed forward and speed/2 upward, and
 		// it is destroyed once timeOut seconds have passed.
 		pos += Time.deltaTime * (Vector3.forward * speed + Vector3.up * speed/2);
 		transform.localPosition =  pos;
-		if(deltaTime > timeOut)
+		if(elapsedTime > timeOut)
 			DestroyObject(gameObject);
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class TrackDecalMesh
 {
 	private const float yOffset = 0.3f;
-	private GameObject tdm;
+	private GameObject decalObject;
 	private TrackSegment topSegment;
 	// static values to be shared across decal meshes in order to speed up initial generation
 	public static Vector2[] uvs;
@@ -24,12 +24,12 @@ public class TrackDecalMesh
 
 	public TrackDecalMesh(TrackSegment ts_, Transform parent_, Material mat_)
 	{
-		tdm = new GameObject ();
+		decalObject = new GameObject ();
 		topSegment = ts_;
-		tdm.name = "decal" + ts_._index;
+		decalObject.name = "decal" + ts_._index;
 		GenerateVerts ();
 		mat = mat_;
-		tdm.transform.parent = parent_;
+		decalObject.transform.parent = parent_;
 		GenerateMesh ();
 	}
 
@@ -118,16 +118,16 @@ public class TrackDecalMesh
 		mesh.RecalculateNormals ();
 		mesh.RecalculateBounds ();
 
-		MeshFilter meshFilter = tdm.AddComponent<MeshFilter> ();
+		MeshFilter meshFilter = decalObject.AddComponent<MeshFilter> ();
 		meshFilter.mesh = mesh;
 
-		MeshRenderer meshRenderer = tdm.AddComponent<MeshRenderer> ();
+		MeshRenderer meshRenderer = decalObject.AddComponent<MeshRenderer> ();
 		meshRenderer.material = mat;
 	}
 
 	public void Clear()
 	{
 		Object.Destroy (mesh);
-		Object.Destroy (tdm);
+		Object.Destroy (decalObject);
 	}
 }

@@ -116,8 +116,8 @@ sealed class TrackGenerator : MonoBehaviour
 			
 			// _meshes holds two meshes per segment, so segment i's first mesh is at i * 2.
 			TrackSegmentMesh tsm = ((TrackSegmentMesh)(_meshes [i * 2]));
-			TrackDecalMesh tsm_ = new TrackDecalMesh (((TrackSegment)_segments [i]), tsm.tsm.transform, decalMat);
-			decals.Add (tsm_);
+			TrackDecalMesh decal = new TrackDecalMesh (((TrackSegment)_segments [i]), tsm.segmentObject.transform, decalMat);
+			decals.Add (decal);
 			yield return new WaitForFixedUpdate();
 		}
 		yield return new WaitForFixedUpdate();
@@ -126,9 +126,9 @@ sealed class TrackGenerator : MonoBehaviour
     public void GenerateMesh(TrackSegment ts_)
     {
 		TrackSegmentMesh tsm = new TrackSegmentMesh(ts_, 0);
-		tsm.tsm.transform.parent = _group.transform;		
+		tsm.segmentObject.transform.parent = _group.transform;		
 		TrackSegmentMesh tsm2 = new TrackSegmentMesh(ts_, 1);
-		tsm2.tsm.transform.parent = _group.transform;
+		tsm2.segmentObject.transform.parent = _group.transform;
 		_meshes.Add(tsm);
 		_meshes.Add(tsm2);
 		CreateTrackBorder (ts_);
@@ -171,8 +171,8 @@ sealed class TrackGenerator : MonoBehaviour
 		go.transform.parent = instance()._group.transform;
 		go.transform.localPosition = go.transform.position;
 		go.transform.forward = -Vector3.forward;
-		float scale2 = URConfig.instance().quad_width / 2;
-		go.transform.localScale = new Vector3(scale2, scale2, scale2);
+		float scale = URConfig.instance().quad_width / 2;
+		go.transform.localScale = new Vector3(scale, scale, scale);
 
         // generate segments
         {

@@ -169,17 +169,17 @@ public class TrackSegment
 			float fx = -(float)_numHQuads / 2f * _quadWidth;
 			
 			conc_ = prev_concave_;
-			// Over the row, thta_ goes from 0 to PI. Sin lifts the middle by conc_ along the
+			// Over the row, theta_ goes from 0 to PI. Sin lifts the middle by conc_ along the
 			// normal and leaves both edges flat.
 			float step_ = Mathf.PI / _numHQuads;
-			float thta_ = 0f;
+			float theta_ = 0f;
 			for (int x = 0; x < horizontalStride; ++x) {
 				//generate concave in side lines
-				float next_concave_ = conc_ * Mathf.Sin (thta_);
+				float next_concave_ = conc_ * Mathf.Sin (theta_);
 				_verts [x] = start_.pos + start_.baseLine * fx;
 				_verts [x] += start_.normal * next_concave_;
 				fx += _quadWidth;
-				thta_ += step_;
+				theta_ += step_;
 			}
 			
 		} else {
@@ -201,15 +201,15 @@ public class TrackSegment
 		
 			conc_ += conc_step_;
 			float step_ = Mathf.PI / _numHQuads;
-			float thta_ = 0;
+			float theta_ = 0;
 			for (int x = 0; x < horizontalStride; ++x) {
 				//generate concave in side lines
 				int index = y * horizontalStride + x;
-				float next_concave_ = conc_ * Mathf.Sin (thta_);
+				float next_concave_ = conc_ * Mathf.Sin (theta_);
 				_verts [index] = start_.pos + start_.baseLine * fx;
 				_verts [index] += start_.normal * next_concave_;
 				fx += _quadWidth;
-				thta_ += step_;
+				theta_ += step_;
 			}
 		}
 

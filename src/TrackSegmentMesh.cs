@@ -8,7 +8,7 @@ public class TrackSegmentMesh
 {
 	public const int TOP = 0;
 	public const int BOTTOM = 1;
-	public GameObject tsm = null;
+	public GameObject segmentObject = null;
 	public Mesh _modelMesh = null;
 	protected MeshFilter _meshFilter;
 	protected MeshRenderer _meshRenderer;
@@ -18,7 +18,7 @@ public class TrackSegmentMesh
 	
 	public TrackSegmentMesh (TrackSegment ts_, int flag_)
 	{
-		tsm = new GameObject ();
+		segmentObject = new GameObject ();
 		flag = flag_;
 		_ts = ts_;
 		generate ();
@@ -48,7 +48,7 @@ public class TrackSegmentMesh
 			
 		}
 		
-		tsm.name = _modelMesh.name;
+		segmentObject.name = _modelMesh.name;
 		_modelMesh.Optimize ();
 		_modelMesh.RecalculateNormals ();
 		_modelMesh.RecalculateBounds ();
@@ -57,13 +57,13 @@ public class TrackSegmentMesh
 			// Stores the recalculated normals on the segment so getNormalAt can use them.
 			_ts._topNormals = _modelMesh.normals;
 		}
-		_meshFilter = tsm.AddComponent (typeof(MeshFilter)) as MeshFilter;
+		_meshFilter = segmentObject.AddComponent (typeof(MeshFilter)) as MeshFilter;
 		_meshFilter.mesh = _modelMesh;
 		
-		_meshRenderer = tsm.AddComponent (typeof(MeshRenderer)) as MeshRenderer;
+		_meshRenderer = segmentObject.AddComponent (typeof(MeshRenderer)) as MeshRenderer;
 		if (flag == BOTTOM) {
-			tsm.renderer.receiveShadows = false;
-			tsm.renderer.castShadows = false;
+			segmentObject.renderer.receiveShadows = false;
+			segmentObject.renderer.castShadows = false;
 		}
 		
 		// Falls back to plain green when the road material cannot be loaded.
@@ -93,6 +93,6 @@ public class TrackSegmentMesh
 		GameObject.Destroy (_meshRenderer);
 		GameObject.Destroy (_meshFilter);
 		GameObject.Destroy (_modelMesh);
-		GameObject.Destroy (tsm);
+		GameObject.Destroy (segmentObject);
 	}
 }

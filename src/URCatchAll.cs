@@ -63,15 +63,15 @@ public class URCatchAll : URGameMode {
 
             float sensitivity = URConfig.instance().analyzer_sensitivity;
             float lowLimit = 1f - sensitivity;
-            float redLimit = lowLimit + 0.65f * sensitivity;
+            float greenLimit = lowLimit + 0.65f * sensitivity;
             // Beats below lowLimit are green too, so every beat gets a block. Example: at
             // sensitivity 0.4, green covers up to 0.86 and blue covers 0.86 and above.
-            if (analyzer.GetBeatAt(bufferPos) < redLimit)
+            if (analyzer.GetBeatAt(bufferPos) < greenLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleGreen", lane);
                 stats.greenBlocks++;
             }
-            if (analyzer.GetBeatAt(bufferPos) >= redLimit)
+            if (analyzer.GetBeatAt(bufferPos) >= greenLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleBlue", lane);
                 stats.blueBlocks++;

@@ -18,12 +18,12 @@ sealed class URConfig
     /// <summary>
     /// The minimum AudioAnalyzer.instance().power_scale_ modulation.
     /// </summary>
-    public const float min_analyzer_sensitvity = 0.0f;
+    public const float min_analyzer_sensitivity = 0.0f;
 
     /// <summary>
     /// The maximum AudioAnalyzer.instance().power_scale_ modulation.
     /// </summary>
-    public const float max_analyzer_sensitvity = 1.0f;
+    public const float max_analyzer_sensitivity = 1.0f;
 
 
     /// <summary>
@@ -425,7 +425,7 @@ sealed class URConfig
         else
         {
             analyzer_sensitivity = PlayerPrefs.GetFloat("analyzer_sensitivity");
-            analyzer_sensitivity = checkBoundsFloat(analyzer_sensitivity, min_analyzer_sensitvity, max_analyzer_sensitvity, default_analyzer_sensitivity);
+            analyzer_sensitivity = checkBoundsFloat(analyzer_sensitivity, min_analyzer_sensitivity, max_analyzer_sensitivity, default_analyzer_sensitivity);
         }
 
         if (!PlayerPrefs.HasKey("samples")) { samples = default_samples; }

@@ -135,17 +135,17 @@ public class URHoldSpeed : URGameMode {
         float lowLimit = 1f - sensitivity;
         // Same colour split as CatchAll: green runs up to 65% of the sensitivity range above
         // lowLimit, beats below lowLimit included, and blue covers the rest.
-        float redLimit = lowLimit + 0.65f * sensitivity;
+        float greenLimit = lowLimit + 0.65f * sensitivity;
         foreach (int bufferPos in beatIndices)
         {
             int lane = FindLane(bufferPos);
             GameObject obstacle = null;
-            if (analyzer.GetBeatAt(bufferPos) < redLimit)
+            if (analyzer.GetBeatAt(bufferPos) < greenLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleGreen", lane);
                 stats.greenBlocks++;
             }
-            if (analyzer.GetBeatAt(bufferPos) >= redLimit)
+            if (analyzer.GetBeatAt(bufferPos) >= greenLimit)
             {
                 obstacle = ObstacleFactory.Instance.Create(bufferPos, "ObstacleBlue", lane);
                 stats.blueBlocks++;

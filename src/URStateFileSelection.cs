@@ -194,7 +194,7 @@ public class URStateFileSelection : URStateBasic {
 
 		//--------------------------------------------------------------
 		// Draw main menu background
-		// ADDED: Draw to full screen area with proper aspect ratio
+		// Draw to full screen area with proper aspect ratio
 		//--------------------------------------------------------------
 		area = new Rect();
 

@@ -7,7 +7,7 @@ using UnityEngine;
 public class URStateIntro : URStateBasic {
 	const float INTROTIME=5.0f;
 
-	private float deltaTime;
+	private float elapsedTime;
 	private int step;
 
 	// Use this for initialization
@@ -16,20 +16,20 @@ public class URStateIntro : URStateBasic {
 		Screen.lockCursor = true;
 		
 		this.step = 0;
-		this.deltaTime = 0.0f;
+		this.elapsedTime = 0.0f;
 	}
 
 	void Update() {
 		if(this != URStateManager.instance().top()) return;
 		
-		this.deltaTime += Time.deltaTime;
+		this.elapsedTime += Time.deltaTime;
 
 		// step 1 is reached after the first 5 seconds. animate then removes this state, which
 		// triggers finish().
-		if(this.deltaTime>URStateIntro.INTROTIME) {
+		if(this.elapsedTime>URStateIntro.INTROTIME) {
 			this.step++;
 
-			this.deltaTime = 0.0f;
+			this.elapsedTime = 0.0f;
 		}
 		this.animate();
 	}

@@ -38,26 +38,25 @@ public class URStateMainMenu : URStateBasic {
 		{
 			// Query parameters are split on '?' and '&'. Index 0 is the part before the query and
 			// is skipped.
-			char[] seperator_1 = {'?','&'};
-			char[] seperator_2 = {'='};
+			char[] parameterSeparators = {'?','&'};
+			char[] valueSeparators = {'='};
 			
 			// Get level id from url
-			string[] split_1 = Application.srcValue.Split(seperator_1);
+			string[] parameters = Application.srcValue.Split(parameterSeparators);
 			
-			for(int i=1; i<split_1.Length; i++)
+			for(int i=1; i<parameters.Length; i++)
 			{
-				string name = split_1[i];
-				string[] split_2 = name.Split(seperator_2);
+				string[] keyAndValue = parameters[i].Split(valueSeparators);
 
 				// A parameter without '=' gives a one-element array and falls through the switch.
-				// A "songfile" entry with no value would make split_2[1] throw.
-				switch(split_2[0])
+				// A "songfile" entry with no value would make keyAndValue[1] throw.
+				switch(keyAndValue[0])
 				{
 					case "songfile" :
 						// The songfile value is split into a directory and a file name. These
 						// become URConfig.path and URConfig.file when Play is pressed.
-						this.serverAddress = Path.GetDirectoryName(split_2[1]);
-						this.filename = Path.GetFileName(split_2[1]);
+						this.serverAddress = Path.GetDirectoryName(keyAndValue[1]);
+						this.filename = Path.GetFileName(keyAndValue[1]);
 					break;
 				}
 			}
@@ -123,7 +122,7 @@ public class URStateMainMenu : URStateBasic {
 	{
 		//--------------------------------------------------------------
 		// Draw main menu background
-		// ADDED: Draw to full screen area with proper aspect ratio
+		// Draw to full screen area with proper aspect ratio
 		//--------------------------------------------------------------
 		this.backgroundPos.width = Screen.width;
 		float backgroundAspect = (float)this.mainMenuBackgroundTexture.width / (float)this.mainMenuBackgroundTexture.height;

@@ -197,7 +197,7 @@ public class URStateSettings : URStateBasic {
 
 		// Rows for a three column grid; adding one keeps space for a partial row, e.g. 10
 		// resolutions give 4 rows.
-		int in_a_row = 1 + resolutions.Length/3;
+		int numRows = 1 + resolutions.Length/3;
 		float space = windowRect.height*0.1f;
 		float space_h = windowRect.width*0.1f;
 		int buttonHeight;
@@ -207,7 +207,7 @@ public class URStateSettings : URStateBasic {
 		Rect scrollPane = pos;
 		// Content height is two button heights per row; the visible area below is half the window,
 		// so longer lists scroll.
-		pos.height = scrollPane.height = in_a_row * buttonHeight * 2;
+		pos.height = scrollPane.height = numRows * buttonHeight * 2;
 		scrollPane.width = scrollPane.width*0.8f;
 
 		GUIStyle style = GUISkins.instance().defaultSkin.GetStyle("NoBackgroundBox");
@@ -215,7 +215,7 @@ public class URStateSettings : URStateBasic {
 		scrollRect.height = 0.5f * windowRect.height;
 
 		resScroll = GUI.BeginScrollView(scrollRect, resScroll, scrollPane, false, false);
-		pos.height = in_a_row * buttonHeight*2;
+		pos.height = numRows * buttonHeight*2;
 		resolutionIndex =  GUIWidgets.selectionGrid(pos, string.Empty, resolutions, resolutionIndex, 3, style);
 		GUI.EndScrollView();
 

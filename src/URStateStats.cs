@@ -88,7 +88,7 @@ public class URStateStats : URStateBasic {
 
         URConfig urConfigInstance = URConfig.instance();
         // Difficulty factor is the preset index plus one, so Easy is x1 and Insane is x4.
-        int selected = URConfig.instance().difficulty_index + 1;
+        int difficultyFactor = URConfig.instance().difficulty_index + 1;
 
 		GUIStyle HighLightStyle = new GUIStyle();
 		HighLightStyle.normal.textColor = new Color(0.0f, 0.0f, 1.0f);
@@ -100,8 +100,8 @@ public class URStateStats : URStateBasic {
         float percent = (float)(gs.greenHits + gs.blueHits) / (float)(gs.blueBlocks + gs.greenBlocks);
         percent *= 100.0f;
 
-		GUI.Label(new Rect(10, 350, Screen.width/2, 40), "Difficulty Factor: X" + selected, HighLightStyle);
-        GUI.Label(new Rect(10, 400, Screen.width / 2, 40), "= Overall Points: " + (selected * gs.points), HighLightStyle);
+		GUI.Label(new Rect(10, 350, Screen.width/2, 40), "Difficulty Factor: X" + difficultyFactor, HighLightStyle);
+        GUI.Label(new Rect(10, 400, Screen.width / 2, 40), "= Overall Points: " + (difficultyFactor * gs.points), HighLightStyle);
 		GUI.Label(new Rect(10, 450, Screen.width/2, 40), "Percent: " + percent.ToString("F2"), HighLightStyle);
 
 		GUI.EndScrollView();

@@ -12,7 +12,7 @@ public class WiringTracker : MonoBehaviour {
 	private Socket socket;
 	private IPEndPoint local_ep;
 	private IPEndPoint remote_ep;
-	private Thread fred;
+	private Thread receiveThread;
 	
 	public int localPort = 10001;
 	public int remotePort = 12345;
@@ -39,14 +39,14 @@ public class WiringTracker : MonoBehaviour {
 		socket.SendTo(bytes, remote_ep);
 		// isRunning is set before the thread starts, since its loop runs only while it holds.
 		isRunning = true;
-		fred = new Thread(ReceiveDataThread);
-		fred.Start();
+		receiveThread = new Thread(ReceiveDataThread);
+		receiveThread.Start();
 	}
 
 	public void Stop() {
-		if(fred != null) {
-			if(fred.IsAlive) {
-				fred.Abort();
+		if(receiveThread != null) {
+			if(receiveThread.IsAlive) {
+				receiveThread.Abort();
 			}
 		}
 		// The socket made in Awake is closed even when Run never started the thread.
@@ -83,11 +83,11 @@ public class WiringTracker : MonoBehaviour {
 		}
 		finally {
 			isRunning = false;
-			// The socket is closed first: this runs on fred itself, so Abort here aborts the
+			// The socket is closed first: this runs on receiveThread itself, so Abort here aborts the
 			// current thread and nothing after it runs.
 			socket.Close();
-			if(fred.IsAlive) {
-				fred.Abort();
+			if(receiveThread.IsAlive) {
+				receiveThread.Abort();
 			}
 		}
 	}
