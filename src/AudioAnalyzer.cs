@@ -314,7 +314,7 @@ public sealed class AudioAnalyzer {
 		// a second.
 		int beatDist = 8;
 		beatDist = SAMPLERATE / beatDist;
-		beatDist = (int)(beatDist/AUDIOBUFFER_SIZE);
+		beatDist = beatDist/AUDIOBUFFER_SIZE;
 		
 		float[] maxValues = new float[numOfFreqBands];
 		for (int i = 0; i < numOfFreqBands; i++)

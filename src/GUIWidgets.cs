@@ -91,7 +91,7 @@ public class GUIWidgets
 	    GUI.Label(new Rect(x, y+50, 230, 30), string.Format("{0:F0}", curVal));
 		// The cast to int truncates toward zero, so the value only reaches maxVal when the thumb
 		// is at the very end.
-		return (int)GUI.HorizontalSlider (new Rect (x+10, y+40, 230, 20), (float)curVal, (float)minVal, (float)maxVal);
+		return (int)GUI.HorizontalSlider (new Rect (x+10, y+40, 230, 20), curVal, minVal, maxVal);
 	}
 	/// <summary>
 	/// An out-of-range selection falls back to the first item so args[selected] can be read. An

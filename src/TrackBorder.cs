@@ -82,8 +82,8 @@ public class TrackBorder
 					uvFactor = 1;
 				// U advances borderTexRepeat times per segment; with 12 vertical quads, row 6 gets
 				// u = 6 / 3 = 2.
-				borderUVsLeft [i] = new Vector2 (j / (numSegmentVQuads_ / (float)borderTexRepeat), 1 - uvFactor);
-				borderUVsRight [i] = new Vector2 (j / (numSegmentVQuads_ / (float)borderTexRepeat), uvFactor);
+				borderUVsLeft [i] = new Vector2 (j / (numSegmentVQuads_ / borderTexRepeat), 1 - uvFactor);
+				borderUVsRight [i] = new Vector2 (j / (numSegmentVQuads_ / borderTexRepeat), uvFactor);
 			}
 		}
 	}

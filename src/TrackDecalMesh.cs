@@ -62,7 +62,7 @@ public class TrackDecalMesh
 				tris[tidx+5] = i + 1;
 			}
 
-			uvs[i] = new Vector2((float)i/(float)numHQuads, 0);
+			uvs[i] = new Vector2((float)i/numHQuads, 0);
 		}
 
 		for (int j = 1; j < numVVerts; j++) {
@@ -82,7 +82,7 @@ public class TrackDecalMesh
 					tris[tidx+5] = i + 1;
 				}
 
-				uvs[i] = new Vector2((float)k/(float)numHQuads, (float)j/(float)numVQuads);
+				uvs[i] = new Vector2((float)k/numHQuads, (float)j/numVQuads);
 			}
 		}
 	}

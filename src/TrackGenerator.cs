@@ -178,7 +178,7 @@ sealed class TrackGenerator : MonoBehaviour
         {
 		for (int i = 0; i < _numSegments; i++) {
 			// Progress runs from 0 up to (n-1)/n and never reports 1 inside the loop.
-			progress = (float)i / (float)_numSegments;
+			progress = (float)i / _numSegments;
 			currentSegmentIndex = i;
 
 				float curve = (AudioAnalyzer.Instance.GetPanAt(i)) * (URConfig.instance().curve / 100.0f);

@@ -104,7 +104,7 @@ public class TrackSegment
 				_tris [baseIndex + 4] = x + horizontalStride + 1;
 				_tris [baseIndex + 5] = x + 1;
 			}
-			_uvs [x] = new Vector2 ((float)x / (float)_numHQuads, 0.0f);
+			_uvs [x] = new Vector2 ((float)x / _numHQuads, 0.0f);
 		}
 		// generate the other lines of quads
 		for (int y = 1; y < _numVQuads + 1; ++y) {
@@ -124,7 +124,7 @@ public class TrackSegment
 				}
 				// V increases by 1/trackTextureLength per row, so the road texture repeats once
 				// every trackTextureLength rows, not once per segment.
-				_uvs [i] = new Vector2 ((float)x / (float)_numHQuads, (float)y / (float) trackTextureLength);
+				_uvs [i] = new Vector2 ((float)x / _numHQuads, y / trackTextureLength);
 			}
 		}
 		
@@ -166,7 +166,7 @@ public class TrackSegment
 		// A first segment has no row to copy, so row 0 is built at the origin frame. Elsewhere row
 		// 0 is the predecessor's last row, which keeps the seam free of gaps.
 		if (_previous == null) {
-			float fx = -(float)_numHQuads / 2f * _quadWidth;
+			float fx = -_numHQuads / 2f * _quadWidth;
 			
 			conc_ = prev_concave_;
 			// Over the row, theta_ goes from 0 to PI. Sin lifts the middle by conc_ along the
@@ -197,7 +197,7 @@ public class TrackSegment
 			// _quadLength. A slope_ above about 1.1 would therefore move backwards.
 			float offset_ = _quadLength * slope_ * 0.9f;
 			start_.Move (_quadLength - offset_);
-			float fx = -(float)_numHQuads / 2f * _quadWidth;
+			float fx = -_numHQuads / 2f * _quadWidth;
 		
 			conc_ += conc_step_;
 			float step_ = Mathf.PI / _numHQuads;

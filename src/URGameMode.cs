@@ -132,7 +132,7 @@ public class URGameMode
     }
     public virtual void GUIFunction()
     {
-        float bufferProgress      = (float)AudioPlayer.Instance.GetBufferPosition() / (float)AudioAnalyzer.Instance.lengthInBuffers;
+        float bufferProgress      = (float)AudioPlayer.Instance.GetBufferPosition() / AudioAnalyzer.Instance.lengthInBuffers;
         GUIWidgets.SongProgressBar(songProgressPos, bufferProgress, false);
 
         GUI.DrawTexture(pointsPos, pointsScreenTex);

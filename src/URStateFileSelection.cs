@@ -149,7 +149,7 @@ public class URStateFileSelection : URStateBasic {
 				float dirHeight = (int)GUI.skin.button.CalcSize(new GUIContent("Wy?g")).y;
 				// For example, a match at index 10 with a 20 px row scrolls to 10 * 20 * 1.2 = 240
 				// px.
-				this.dirScroll.y = ((float)i)*dirHeight*1.2f;
+				this.dirScroll.y = i*dirHeight*1.2f;
 				break;
 			}
 		}
@@ -202,7 +202,7 @@ public class URStateFileSelection : URStateBasic {
 		// The width is set to the full screen and the height follows the texture's aspect ratio.
 		// For example, a 1920 px screen with a 16:9 texture gives a 1080 px height, which can
 		// overflow or underfill the screen.
-		float backgroundAspect = (float)this.backgroundTexture.width / (float)this.backgroundTexture.height;
+		float backgroundAspect = (float)this.backgroundTexture.width / this.backgroundTexture.height;
 		area.height = area.width / backgroundAspect;
 		GUI.DrawTexture(area, backgroundTexture);
 

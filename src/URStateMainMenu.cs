@@ -125,7 +125,7 @@ public class URStateMainMenu : URStateBasic {
 		// Draw to full screen area with proper aspect ratio
 		//--------------------------------------------------------------
 		this.backgroundPos.width = Screen.width;
-		float backgroundAspect = (float)this.mainMenuBackgroundTexture.width / (float)this.mainMenuBackgroundTexture.height;
+		float backgroundAspect = (float)this.mainMenuBackgroundTexture.width / this.mainMenuBackgroundTexture.height;
 		this.backgroundPos.height = this.backgroundPos.width / backgroundAspect;
 		GUI.DrawTexture(this.backgroundPos, mainMenuBackgroundTexture);
 

@@ -61,7 +61,7 @@ public class URStatePostRoll : URStateBasic {
 
 			// Blend weight grows with progress, e.g. line 50 of 100 pulls the up vector halfway
 			// towards world up each frame.
-			car.transform.up = Vector3.Lerp(car.transform.up, Vector3.up, (float)currentLineInTrack / (float)(numLinesInTrack));
+			car.transform.up = Vector3.Lerp(car.transform.up, Vector3.up, (float)currentLineInTrack / numLinesInTrack);
 			car.transform.forward = -TrackGenerator.instance().getForwardAt(currentLineInTrack);
 		}else{
 			_timer += Time.deltaTime;

@@ -119,10 +119,10 @@ public class URStateSettings : URStateBasic {
 
 		// Draw Background
 		Rect backgroundPosition = new Rect();
-		backgroundPosition.width = (float)Screen.width;
+		backgroundPosition.width = Screen.width;
 		// Background keeps the texture's aspect ratio at full screen width, e.g. a 2:1 texture on
 		// a 1600 wide screen is 800 high.
-		float aspectRatio = (float)backgroundTexture.width / (float)backgroundTexture.height;
+		float aspectRatio = (float)backgroundTexture.width / backgroundTexture.height;
 		backgroundPosition.height = backgroundPosition.width / aspectRatio;
 		GUI.DrawTexture(backgroundPosition, backgroundTexture);
 

@@ -97,7 +97,7 @@ public class URStateStats : URStateBasic {
 
         // Accuracy counts only green and blue blocks, leaving red out; with no green or blue
         // blocks this divides by zero.
-        float percent = (float)(gs.greenHits + gs.blueHits) / (float)(gs.blueBlocks + gs.greenBlocks);
+        float percent = (float)(gs.greenHits + gs.blueHits) / (gs.blueBlocks + gs.greenBlocks);
         percent *= 100.0f;
 
 		GUI.Label(new Rect(10, 350, Screen.width/2, 40), "Difficulty Factor: X" + difficultyFactor, HighLightStyle);
