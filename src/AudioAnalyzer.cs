@@ -228,11 +228,9 @@ public sealed class AudioAnalyzer {
 			WWWLoader.Instance.OnFinishedLoading += HandleWWWLoaderInstanceOnFinishedLoading;
 		} else
 		{
-			BinaryReader reader = null;
-
 			using (FileStream fs = new FileStream (filename, FileMode.Open))
 			{
-				reader = new BinaryReader (fs);
+				BinaryReader reader = new BinaryReader (fs);
 
 				ProcessAnalysisFile(reader);
 			}

@@ -54,8 +54,7 @@ public class Globals : MonoBehaviour {
         glowCamera.enabled = URConfig.instance().glow;
         if (URConfig.instance().skate_control)
         {
-            WiringTracker wt = WiringTracker.Instance;
-            wt.Run();
+            WiringTracker.Instance.Run();
         }
     }
 	

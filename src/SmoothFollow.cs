@@ -54,13 +54,11 @@ public class SmoothFollow : MonoBehaviour {
         // = 0.16.
         float sideStep = Mathf.Lerp(lastSideStep, side, sideSmoothing * Time.deltaTime);
         
-        Vector3 camVector = transform.position;
         Vector3 targetPos = target.transform.position - (target.transform.forward * distance);
         targetPos += 
                     TrackGenerator.instance().getNormalAt(vehicleMover.pos, vehicleMover.xPos) * height;
         
-        camVector = targetPos;
-        transform.position = camVector;
+        transform.position = targetPos;
 
         // The look point sits 2 × distance ahead of the target. LookAt runs again after the side
         // shift, so the camera still aims at the same point.

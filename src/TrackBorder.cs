@@ -134,15 +134,13 @@ public class TrackBorder
 		for (int j = 0; j < numBorderHVerts_; j++) {
 			Quaternion q_ = Quaternion.AngleAxis (stepSize * j, forward_);
 			Vector3 right_new = q_ * baseLine_;
-			Vector3 bl_v = cOriginLeft_ + right_new * borderRadius;
-			borderVertsLeft [bidx_ + j] = bl_v;
+			borderVertsLeft [bidx_ + j] = cOriginLeft_ + right_new * borderRadius;
 			//Calculate again for right hand side but inverse rotation
 			q_ = Quaternion.AngleAxis (stepSize * j, forward_);
 			// Negating the base line mirrors the right tube so it starts at the inner edge as
 			// well.
 			right_new = q_ * -baseLine_;
-			Vector3 br_v = cOriginRight_ + right_new * borderRadius;
-			borderVertsRight [bidx_ + j] = br_v;
+			borderVertsRight [bidx_ + j] = cOriginRight_ + right_new * borderRadius;
 		}
 	}
 	/// <summary>

@@ -48,8 +48,7 @@ public class TrackPoint
 
     public void Rotate(float yAngle, float slope_, float tilt_)
     {
-        Quaternion rm = Quaternion.Euler(0, yAngle, 0);
-        Rotate(rm);
+        Rotate(Quaternion.Euler(0, yAngle, 0));
         forward = flatForward;
         // Slope is set as the y part of forward before normalizing, not as an angle.
         forward.y = slope_;
@@ -58,8 +57,7 @@ public class TrackPoint
         baseLine = flatBaseLine;
         // The normal comes from the plane through forward and the base line, so its sign depends
         // on their order.
-        Plane tmpPlane = new Plane(pos, pos + forward, pos + baseLine);
-        normal = tmpPlane.normal;
+        normal = new Plane(pos, pos + forward, pos + baseLine).normal;
     }
 
     public void Move(float length)

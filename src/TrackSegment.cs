@@ -157,12 +157,10 @@ public class TrackSegment
 		float conc_ = prev_concave_;
 
 		float conc_step_ = (_concave - prev_concave_) / _numVQuads;
-		float tmp_bend = prev_bend_;
-		float bend_ = tmp_bend;
-		float bend_step_ = (_bend - tmp_bend) / _numVQuads;
-		float tmp_slop = prev_slope_;
-		float slope_ = tmp_slop;
-		float slope_step_ = (_slope - tmp_slop) / _numVQuads;
+		float bend_ = prev_bend_;
+		float bend_step_ = (_bend - prev_bend_) / _numVQuads;
+		float slope_ = prev_slope_;
+		float slope_step_ = (_slope - prev_slope_) / _numVQuads;
 		// A first segment has no row to copy, so row 0 is built at the origin frame. Elsewhere row
 		// 0 is the predecessor's last row, which keeps the seam free of gaps.
 		if (_previous == null) {
@@ -337,8 +335,7 @@ public class TrackSegment
 		
 		Vector3 v0_ = _topNormals [line_ * (_numHQuads + 1)];
 		Vector3 v1_ = _topNormals [line_ * (_numHQuads + 1) + _numHQuads];
-		Vector3 v = UnityEngine.Vector3.Lerp (v0_, v1_, xOffset_);
-		return v;
+		return Vector3.Lerp (v0_, v1_, xOffset_);
 	}
 	
 	public Vector3 getForwardAt (int line_, int xOffset_)
@@ -388,8 +385,7 @@ public class TrackSegment
 		Vector3 v0_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2)];
 		Vector3 v1_ = _verts [line_ * (_numHQuads + 1) + (_numHQuads / 2) + 1];
 		v1_.y = v0_.y;
-		Vector3 baseLine_ = (v1_ - v0_).normalized;			
-		return baseLine_;
+		return (v1_ - v0_).normalized;
 	}
 
 	public float GetCurveAngleAt(int line)
@@ -403,8 +399,7 @@ public class TrackSegment
 		}
 		else
 		{
-			Quaternion q = Quaternion.FromToRotation(getForwardAt(line), getForwardAt(line+1));
-			ca = q.eulerAngles.y;	
+			ca = Quaternion.FromToRotation(getForwardAt(line), getForwardAt(line+1)).eulerAngles.y;
 		}
 		// DeltaAngle maps Euler yaw from 0..360 to -180..180, so turning to the left and to the
 		// right give opposite signs.

@@ -120,9 +120,7 @@ public class URStateFileSelection : URStateBasic {
 	int getSelectedDrive(string path_) {
 		char drive = path_[0];
 		for(int i=0; i<_drives.Length; i++) {
-			string d = _drives[i];
-			char d_char = d[0];
-			if(d_char == drive)
+			if(_drives[i][0] == drive)
 				return i;
 		}
 		return 0;

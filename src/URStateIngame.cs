@@ -171,8 +171,7 @@ public class URStateIngame : URStateBasic {
 			DestroyObject(this.car);
 		}
 
-		GameObject mc_ = GameObject.Find("Main Camera");
-		SmoothFollow sm = mc_.GetComponent<SmoothFollow>();
+		SmoothFollow sm = mc.GetComponent<SmoothFollow>();
 		sm.Target = null;
 	}
 

@@ -41,8 +41,7 @@ internal class URStateManager {
 	}
 	
 	public URStateBasic popState() {
-		URStateBasic ret = _states.pop();
-		return ret;
+		return _states.pop();
 	}
 
 	public URStateBasic top() {

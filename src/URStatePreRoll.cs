@@ -31,7 +31,6 @@ public class URStatePreRoll : URStateBasic {
 		Quaternion orientation = Quaternion.LookRotation (TrackGenerator.instance().getForwardAt(0, 0.5f), TrackGenerator.instance().getNormalAt(0, 0.5f));
 		car.transform.rotation = orientation;
 
-		URStateIngame uringameComponent = main.GetComponent<URStateIngame>();
 		URStateIngame.gameMode.Repeat();
 
 	}

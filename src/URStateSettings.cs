@@ -58,8 +58,7 @@ public class URStateSettings : URStateBasic {
 		// both arrays.
 		resolutions = new string[Screen.resolutions.Length];
 		for(int i = 0; i < resolutions.Length; i++){
-			string resolution_string = "" + Screen.resolutions[i].width + "*" + Screen.resolutions[i].height;
-			resolutions[i] = resolution_string;
+			resolutions[i] = "" + Screen.resolutions[i].width + "*" + Screen.resolutions[i].height;
 		}
 
 		qualityIndex = URConfig.instance().quality_level;
@@ -200,9 +199,7 @@ public class URStateSettings : URStateBasic {
 		int numRows = 1 + resolutions.Length/3;
 		float space = windowRect.height*0.1f;
 		float space_h = windowRect.width*0.1f;
-		int buttonHeight;
-		Vector2 buttonSize = GUI.skin.button.CalcSize(new GUIContent(" "));
-		buttonHeight = (int)buttonSize.y;
+		int buttonHeight = (int)GUI.skin.button.CalcSize(new GUIContent(" ")).y;
 
 		Rect scrollPane = pos;
 		// Content height is two button heights per row; the visible area below is half the window,

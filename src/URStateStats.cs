@@ -86,7 +86,6 @@ public class URStateStats : URStateBasic {
 		GUI.Label(new Rect(10, 240, Screen.width/2, 40), "Blue Blocks: " + gs.blueHits + " / " + gs.blueBlocks);
 		GUI.Label(new Rect(10, 280, Screen.width/2, 40), "red Blocks: " + gs.redHits + " / " + gs.redBlocks);
 
-        URConfig urConfigInstance = URConfig.instance();
         // Difficulty factor is the preset index plus one, so Easy is x1 and Insane is x4.
         int difficultyFactor = URConfig.instance().difficulty_index + 1;
 

@@ -103,8 +103,7 @@ public class VehicleMover : MonoBehaviour {
             transform.position = new Vector3(TrackGenerator.instance().getPosAt(pos, xPos).x, transform.position.y, transform.position.z);
         }
         // rotate to face forward direction
-        Quaternion rot = Quaternion.LookRotation(TrackGenerator.instance().getForwardAt(pos, xPos), normal);
-        transform.rotation = rot;       
+        transform.rotation = Quaternion.LookRotation(TrackGenerator.instance().getForwardAt(pos, xPos), normal);
         
         // slight up/down wave movement
         waveTime += Time.deltaTime*waveLength;
@@ -114,8 +113,7 @@ public class VehicleMover : MonoBehaviour {
             waveTime = 0.0f;
         }
         
-        Vector3 waveMove = transform.position + normal * ( Mathf.Sin(waveTime*360.0f*Mathf.Deg2Rad) * waveAmplitude);
-        transform.position = waveMove;
+        transform.position += normal * ( Mathf.Sin(waveTime*360.0f*Mathf.Deg2Rad) * waveAmplitude);
         
         // roll in curves, based on song curve
         float rollTarget = TrackGenerator.instance().GetCurveAngleAt(pos)*rollAmount;
