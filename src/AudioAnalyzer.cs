@@ -57,7 +57,7 @@ public sealed class AudioAnalyzer {
     private static readonly AudioAnalyzer  instance = new AudioAnalyzer();
     private static readonly string analysisSuffix = ".anal";
     private static readonly int SAMPLERATE = 44100;
-    private static readonly int AUDIOBUFFER_SIZE = 512; 
+    public static readonly int AUDIOBUFFER_SIZE = 512; 
     /// <summary>
     /// 44100 / 512 = 86 buffers (integer division), so a segment is about one second of audio.
     /// </summary>
@@ -407,10 +407,9 @@ public sealed class AudioAnalyzer {
 		{
 			beatTraffic[i] = 0;
 			
-			int segLength = SAMPLERATE / AUDIOBUFFER_SIZE;
-			int j = i * segLength;
+			int j = i * numOfLinesInSegment;
 			
-			while (j < (i + 1) * segLength && j < lengthInBuffers)
+			while (j < (i + 1) * numOfLinesInSegment && j < lengthInBuffers)
 			{
 				if (beats[j++] > 0.0f) 
 				{

@@ -176,10 +176,9 @@ public class AudioPlayer : MonoBehaviour {
 	
 	public int GetBufferPosition()
 	{
-		int pos = GetPosition();
-		// 512 matches the analyzer's buffer size, so the result indexes its arrays. For example,
+		// Divides by the analyzer's buffer size, so the result indexes its arrays. For example,
 		// sample 44100 maps to buffer 86.
-		return (int)(pos/512);
+		return GetPosition() / AudioAnalyzer.AUDIOBUFFER_SIZE;
 	}
 	
 	public int GetLengthInBuffers()

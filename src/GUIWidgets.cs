@@ -157,7 +157,7 @@ public class GUIWidgets
     /// </summary>
     public static void ProgressBar(int x, int y, float progress_)
     {
-        GUI.DrawTexture(new Rect (x-256,y-64,512,128), progressBackground );
+        GUI.DrawTexture(new Rect (x-256,y-64,progressBarWidth,progressBarHeight), progressBackground );
         GUI.DrawTexture(new Rect (x-256+5,y-64+5,502*progress_,118), progressForeground );
         GUI.skin = GUISkins.instance().defaultMediumSkin;
         GUI.Label(new Rect(x+220,y-64+20, 30, 30), "" + (int)(progress_ * 100));
@@ -169,10 +169,10 @@ public class GUIWidgets
     /// </summary>
     public static void ProgressBarCrop(int x, int y, float progress)
     {
-        Rect pos = new Rect(x - 256, y - 64, 512, 128);
+        Rect pos = new Rect(x - 256, y - 64, progressBarWidth, progressBarHeight);
         GUI.DrawTexture(pos, pBack, ScaleMode.ScaleAndCrop);
         Rect scr = pos;
-        scr.width = progress * 512;
+        scr.width = progress * progressBarWidth;
         GUI.BeginGroup(scr);
         GUI.DrawTexture(new Rect(0,0,pos.width,pos.height), pFore);
         GUI.EndGroup();

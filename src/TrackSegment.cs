@@ -274,8 +274,7 @@ public class TrackSegment
 	
 	public static float degToRad (float f_)
 	{
-		// PI/180.
-		return f_ * 0.0174532925f;
+		return f_ * Mathf.Deg2Rad;
 	}
 
 	public static Vector3 getForward (Vector3 v0_, Vector3 v1_)
@@ -307,8 +306,7 @@ public class TrackSegment
 			return _verts [line_ * (_numHQuads + 1) + _numHQuads]; 
 		}
 		
-		float hwidth = _numHQuads * _quadWidth;
-		float offset = normalizedXOffset_ * hwidth;
+		float offset = normalizedXOffset_ * _width;
 		
 		int index = (int)(normalizedXOffset_ * _numHQuads);
 		

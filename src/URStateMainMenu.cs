@@ -201,7 +201,7 @@ public class URStateMainMenu : URStateBasic {
 		//--------------------------------------------------------------
 		// Version information
 		//--------------------------------------------------------------
-		GUI.Label(new Rect(Screen.width - buttonHeight, Screen.height - 30, 55, 25), "v. 1.0.1");
+		GUI.Label(new Rect(Screen.width - buttonHeight, Screen.height - 30, 55, 25), Globals.VERSION_STRING);
 		//--------------------------------------------------------------
 		// End Version information
 		//--------------------------------------------------------------

@@ -65,7 +65,7 @@ public class URStatePause : URStateBasic {
 		//--------------------------------------------------------------
 		// Control Sensitivity
 		//--------------------------------------------------------------
-		URConfig.instance().mouse_sensitivity = 16 * GUIWidgets.LabeledSlider(20, 300, "Control Sensitivity", 0, 1, URConfig.instance().mouse_sensitivity / 16.0f);
+		URConfig.instance().mouse_sensitivity = URConfig.max_mouse_sensitivity * GUIWidgets.LabeledSlider(20, 300, "Control Sensitivity", 0, 1, URConfig.instance().mouse_sensitivity / URConfig.max_mouse_sensitivity);
 		//--------------------------------------------------------------
 		// Shadows
 		//--------------------------------------------------------------

@@ -32,7 +32,7 @@ public class URStatePostRoll : URStateBasic {
 		car = ingameComponent.car;
 		VehicleMover vm = car.GetComponent<VehicleMover>();
 		// Total line count of the track; the car index runs from vm.pos up to this minus one.
-		numLinesInTrack = TrackGenerator.instance()._numSegments * TrackGenerator.instance()._numVQuads;
+		numLinesInTrack = TrackGenerator.instance().getNumLines();
 		currentLineInTrack = vm.pos;
 		// Final resting point is one forward step past the last track position, lifted and pushed
 		// further along by a fixed offset.

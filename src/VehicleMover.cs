@@ -92,7 +92,7 @@ public class VehicleMover : MonoBehaviour {
         
         pos = ap.GetPosition();
         // Same 512-sample buffer as the analysis arrays.
-        pos /= 512;
+        pos /= AudioAnalyzer.AUDIOBUFFER_SIZE;
         
         Vector3 normal = TrackGenerator.instance().getNormalAt(pos, xPos);
         if (ap.IsPlaying()) {
