@@ -50,10 +50,9 @@ public class URHoldSpeed : URGameMode {
     public override void notifyHit(int type_)
     {
         base.notifyHit(type_);
-        AudioSource song = GameObject.Find("URMain").GetComponent<AudioSource>();
         // Lives refill only while the pitch is already at full speed, which is checked before this
         // hit raises it.
-        if (song.pitch == 1.0f && lives<maxLives)
+        if (mainSong.pitch == 1.0f && lives<maxLives)
         {
             lives++;
         }
@@ -63,24 +62,24 @@ public class URHoldSpeed : URGameMode {
                 stats.greenHits++;
                 stats.points += 5 * pointsFactor;
                 Dynamic3DText.Create("+ " + 5 * pointsFactor, 1, Dynamic3DText.GREEN);
-                song.pitch += 0.02f;
+                mainSong.pitch += 0.02f;
                 break;
             case 1:
                 stats.blueHits++;
                 stats.points += 15 * pointsFactor;
                 Dynamic3DText.Create("+ " + 15 * pointsFactor, 2, Dynamic3DText.BLUE);
-                song.pitch += 0.05f;
+                mainSong.pitch += 0.05f;
                 break;
             default:
                 break;
         }
         // Caps the pitch at normal speed and mirrors it into AudioPlayer so playback and the pitch
         // match.
-        if (song.pitch > 1.0f)
+        if (mainSong.pitch > 1.0f)
         {
-            song.pitch = 1.0f;
+            mainSong.pitch = 1.0f;
         }
-        AudioPlayer.Instance.SetSpeed(song.pitch);
+        AudioPlayer.Instance.SetSpeed(mainSong.pitch);
         obstacles.RemoveAt(0);
     }
     public override void notifyMiss(int type_)
