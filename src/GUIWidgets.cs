@@ -171,9 +171,9 @@ public class GUIWidgets
     {
         Rect pos = new Rect(x - 256, y - 64, progressBarWidth, progressBarHeight);
         GUI.DrawTexture(pos, pBack, ScaleMode.ScaleAndCrop);
-        Rect scr = pos;
-        scr.width = progress * progressBarWidth;
-        GUI.BeginGroup(scr);
+        Rect clipRect = pos;
+        clipRect.width = progress * progressBarWidth;
+        GUI.BeginGroup(clipRect);
         GUI.DrawTexture(new Rect(0,0,pos.width,pos.height), pFore);
         GUI.EndGroup();
         GUI.skin = GUISkins.instance().defaultMediumSkin;
@@ -185,9 +185,9 @@ public class GUIWidgets
     public static void SongProgressBar(Rect pos, float progress, bool isBlue)
     {
         GUI.DrawTexture(pos, songProgressBack, ScaleMode.StretchToFill);
-        Rect scr = pos;
-        scr.width = progress * pos.width;
-        GUI.BeginGroup(scr);
+        Rect clipRect = pos;
+        clipRect.width = progress * pos.width;
+        GUI.BeginGroup(clipRect);
         Texture2D toDraw = isBlue ? songProgressBlue : songProgressGreen;
         GUI.DrawTexture(new Rect(0,0,pos.width,pos.height), toDraw);
         GUI.EndGroup();
@@ -202,9 +202,9 @@ public class GUIWidgets
         float fill = 0.2213f;
         float stepFill = 0.1119f;
         fill += steps * stepFill;
-        Rect scr = pos;
-        scr.width = fill * pos.width;
-        GUI.BeginGroup(scr);
+        Rect clipRect = pos;
+        clipRect.width = fill * pos.width;
+        GUI.BeginGroup(clipRect);
         GUI.DrawTexture(new Rect(0, 0, pos.width, pos.height), multiProgressFront);
         GUI.EndGroup();
     }

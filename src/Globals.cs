@@ -50,8 +50,8 @@ public class Globals : MonoBehaviour {
         RenderSettings.skybox       = skyBoxes[URConfig.instance().skybox_index];
         Light sun                   = GameObject.Find("The Light").GetComponent<Light>();
         sun.shadows                 = URConfig.instance().shadows ? LightShadows.Hard : LightShadows.None;
-        GlowEffect glowCamera       = GameObject.Find("Main Camera").GetComponent<GlowEffect>();
-        glowCamera.enabled = URConfig.instance().glow;
+        GlowEffect glow             = GameObject.Find("Main Camera").GetComponent<GlowEffect>();
+        glow.enabled = URConfig.instance().glow;
         if (URConfig.instance().skate_control)
         {
             WiringTracker.Instance.Run();

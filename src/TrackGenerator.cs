@@ -238,59 +238,59 @@ sealed class TrackGenerator : MonoBehaviour
     public Vector3 getPosAt(int line_)
     {
         // determine what segment this line lives
-        int si = line_ / _numVQuads;
+        int segmentIndex = line_ / _numVQuads;
 		// get proper line offset in segment
-		int el = line_ % _numVQuads;
-		// get position for el
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getPosAt(el);
+		int segmentLine = line_ % _numVQuads;
+		// get position for segmentLine
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getPosAt(segmentLine);
     }
 	// get position with complete absolute track mesh offset including x offset 0.0 ~ 1.0
 	public Vector3 getPosAt(int line_, float xOffset_)
 	{
 		// determine what segment this line lives in
-		int si = line_ / _numVQuads;		
-		int el = line_ % _numVQuads;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getPosAt(el, xOffset_);
+		int segmentIndex = line_ / _numVQuads;		
+		int segmentLine = line_ % _numVQuads;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getPosAt(segmentLine, xOffset_);
 	}
 	public Vector3 getForwardAt(int line_, float xOffset_)
 	{
 		// determine what segment this line lives in
-		int si = line_ / _numVQuads;		
-		int el = line_ % _numVQuads;
+		int segmentIndex = line_ / _numVQuads;		
+		int segmentLine = line_ % _numVQuads;
 		int x = Mathf.RoundToInt(xOffset_ * _numHQuads);
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getForwardAt(el, x);		
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getForwardAt(segmentLine, x);		
 	}
 	public Vector3 getNormalAt(int line_, float xOffset_)
 	{
 		// determine what segment this line lives in
-		int si = line_ / _numVQuads;		
-		int el = line_ % _numVQuads;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getNormalAt(el, xOffset_);	
+		int segmentIndex = line_ / _numVQuads;		
+		int segmentLine = line_ % _numVQuads;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getNormalAt(segmentLine, xOffset_);	
 	}
     public Vector3 getForwardAt(int line_)
     {
-		int si = line_ / _numVQuads;
-		int el = line_ % _numVQuads;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getForwardAt(el);
+		int segmentIndex = line_ / _numVQuads;
+		int segmentLine = line_ % _numVQuads;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getForwardAt(segmentLine);
     }
 	public Vector3 getNormalAt(int line_)
 	{
-		int si = line_ / _numVQuads;
-		int el = line_ % _numVQuads;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.getNormalAt(el);
+		int segmentIndex = line_ / _numVQuads;
+		int segmentLine = line_ % _numVQuads;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.getNormalAt(segmentLine);
 	}
     public float GetCurveAngleAt(int line)
     {
-        int si = line / _numVQuads;
-		int el = line % _numVQuads;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
-		return ts.GetCurveAngleAt(el);
+        int segmentIndex = line / _numVQuads;
+		int segmentLine = line % _numVQuads;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
+		return ts.GetCurveAngleAt(segmentLine);
     }
 
     public int getNumLines()
@@ -346,23 +346,23 @@ sealed class TrackGenerator : MonoBehaviour
 
 	public Vector3 GetLastPosInTrack()
 	{
-		int si = _segments.Count - 1;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
+		int segmentIndex = _segments.Count - 1;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
 		// Line _numVQuads is the segment's closing line, at the middle of the width.
 		return ts.getPosAt(_numVQuads, 0.5f );
 	}
 
 	public Vector3 GetLastForwardInTrack()
 	{
-		int si = _segments.Count - 1;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
+		int segmentIndex = _segments.Count - 1;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
 		return ts.getForwardAt(_numVQuads - 1 );
 	}
 
 	public Vector3 GetLastNormalInTrack()
 	{
-		int si = _segments.Count - 1;
-		TrackSegment ts = ((TrackSegment)_segments[si]);
+		int segmentIndex = _segments.Count - 1;
+		TrackSegment ts = ((TrackSegment)_segments[segmentIndex]);
 		return ts.getNormalAt(_numVQuads - 1 );
 	}
 }

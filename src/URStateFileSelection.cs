@@ -186,8 +186,8 @@ public class URStateFileSelection : URStateBasic {
 				this.KeyboardInput(str);
 		}
 		
-		float padding10 = 0.02f*Screen.width;
-		float padding20 = 0.02f*Screen.width;
+		float columnGap = 0.02f*Screen.width;
+		float rowGap = 0.02f*Screen.width;
 		Rect area;
 
 		//--------------------------------------------------------------
@@ -215,8 +215,8 @@ public class URStateFileSelection : URStateBasic {
 		GUI.skin = GUISkins.instance().defaultMediumSkin;
 		
 		int padding = (int)GUI.skin.button.CalcSize(new GUIContent("P:")).y;
-		int box_ctwidth = (int)GUI.skin.button.CalcSize(new GUIContent(@"H:\")).x;
-		area.width = box_ctwidth*3;
+		int driveWidth = (int)GUI.skin.button.CalcSize(new GUIContent(@"H:\")).x;
+		area.width = driveWidth*3;
 		// Two drives fit in each row, so the row count is the drive count divided by 2, rounded
 		// up. Each row is two line heights tall. For example, 5 drives give 3 rows, or 6 *
 		// padding.
@@ -251,7 +251,7 @@ public class URStateFileSelection : URStateBasic {
 		
 		int dirWidth = (int)(0.4f*Screen.width);
 		int dirHeight = (int)(0.5f*Screen.height);
-		area.x = area.x+area.width + padding10;
+		area.x = area.x+area.width + columnGap;
 		area.width = dirWidth;
 		area.height = dirHeight;
 		
@@ -307,7 +307,7 @@ public class URStateFileSelection : URStateBasic {
 		
 		area.y -= padding;
 		area.height += padding;
-		area.x += area.width + padding10;
+		area.x += area.width + columnGap;
 		
 		GUI.Box(area, "Files");
 		
@@ -344,7 +344,7 @@ public class URStateFileSelection : URStateBasic {
 		// Begin up button
 		//------------------------------------------------------------
 		padding = (int) GUI.skin.label.CalcSize(new GUIContent("WHAT?")).y;
-		area.x -= padding10 + area.width;
+		area.x -= columnGap + area.width;
 		area.height = 2 * padding;
 		area.width = area.height;
 		// The UP button sits above the file box, at the same left edge and to the left of the path
@@ -367,7 +367,7 @@ public class URStateFileSelection : URStateBasic {
 		//------------------------------------------------------------
 		GUIContent lblContent = new GUIContent(URConfig.instance().path+Path.DirectorySeparatorChar+file);
 
-		area.x += area.width + padding10;
+		area.x += area.width + columnGap;
 		area.width = 0.8f*Screen.width - area.width;
 
 		GUI.Label(area, lblContent);
@@ -380,7 +380,7 @@ public class URStateFileSelection : URStateBasic {
 		// back to main menu button
 		//------------------------------------------------------------
 		area.x = 0.14f*Screen.width;
-		area.y += area.height + dirHeight + padding20;
+		area.y += area.height + dirHeight + rowGap;
 		area.width = dirWidth;
 		
 		if(GUI.Button(area, "BACK")) {
@@ -391,7 +391,7 @@ public class URStateFileSelection : URStateBasic {
 		//------------------------------------------------------------
 		// only enable Play if we have a song selected
 		//------------------------------------------------------------
-		area.x += area.width + padding10;
+		area.x += area.width + columnGap;
 		// PLAY appears only after a file has been clicked in the current folder.
 		if(file != string.Empty) {
 			GUI.skin = GUISkins.instance().defaultSkin;

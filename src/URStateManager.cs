@@ -53,10 +53,10 @@ internal class URStateManager {
 	/// below it (Pause resumes it) or push a follow-up state (Intro does).
 	/// </summary>
 	public void removeTop() {
-		URStateBasic temp = _states.top();
+		URStateBasic state = _states.top();
 		_states.removeTop();
-		temp.finish();
-		temp.Destroy();
+		state.finish();
+		state.Destroy();
 	}
 	
 	public bool empty() {
